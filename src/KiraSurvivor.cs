@@ -290,7 +290,7 @@ namespace JJBAMod.Survivors.Kira
                 Icon<Sprite>("texKiraPrimary", "texPrimaryIcon"),
                 new EntityStates.SerializableEntityStateType(typeof(KillerQueenPunch)),
                 "Weapon",
-                true)); //'true' indicates if the skill's state is uninterruptable by other skills
+                true)); //'true' makes the skill Agile: it can be used while sprinting
             // Three steps; a press within 0.5s of the last step advances the combo, later presses
             // restart at step one.
             punch.stepCount = 3;

@@ -24,6 +24,7 @@ namespace JJBAMod.Survivors.Kira.SkillStates
         protected override string TitleToken => KiraSurvivor.KIRA_PREFIX + "BITESTHEDUST_TITLE";
         protected override Color TitleColor => new Color(0.95f, 0.6f, 0.85f);
         protected override Color TintColor => new Color(0.85f, 0.35f, 0.75f, 0.16f); // pink
+        protected override Texture SwirlTexture => KiraAssets.bitesTheDustSwirlTexture;
 
         private const float poseClipFrames = 411f;
         private const float poseFirstFrame = 291f;

@@ -5,11 +5,11 @@ using UnityEngine.UI;
 using RoR2;
 using TMPro;
 
-namespace JJBAMod.Survivors.Kira.Components
+namespace JJBAMod.Modules.Stands
 {
     // Overrides the local player's camera with a recorded camera track, placed relative to
     // an origin and facing, and wraps it in a letterbox, a tint, a swirl and a scene title.
-    public class BitesTheDustCinematic : MonoBehaviour, ICameraStateProvider
+    public class StandCinematic : MonoBehaviour, ICameraStateProvider
     {
         public struct CameraKey
         {
@@ -27,8 +27,18 @@ namespace JJBAMod.Survivors.Kira.Components
             public float frameCount;
         }
 
-        // segment -> per-frame camera keys.
-        private static Dictionary<string, List<CameraKey>> track;
+        public class Track
+        {
+            // segment -> per-frame camera keys.
+            public Dictionary<string, List<CameraKey>> segments = new Dictionary<string, List<CameraKey>>();
+        }
+
+        private Track track;
+        private string titleToken;
+        private Color titleColor;
+        private Color tintColor;
+        private Color flashColor;
+        private Texture swirlTexture;
 
         private const float EaseTime = 0.25f;
         private const float RollBackTime = 0.5f;
@@ -55,13 +65,13 @@ namespace JJBAMod.Survivors.Kira.Components
         private float scale = 1f;
         private float rollBackTime = -1f;
 
-        public static void LoadTrack(TextAsset asset)
+        public static Track LoadTrack(TextAsset asset)
         {
-            // The table is replaced on every call, so a failed or missing asset leaves it empty
+            // Every call builds a new table, so a failed or missing asset leaves it empty
             // and Begin then refuses to start.
-            track = new Dictionary<string, List<CameraKey>>();
+            var track = new Track();
             if (!asset)
-                return;
+                return track;
 
             foreach (string line in asset.text.Split('\n'))
             {
@@ -77,8 +87,8 @@ namespace JJBAMod.Survivors.Kira.Components
 
                 // Field 1 is never read; keys are appended in file order, and that order is the
                 // frame index.
-                if (!track.TryGetValue(parts[0], out List<CameraKey> keys))
-                    track[parts[0]] = keys = new List<CameraKey>();
+                if (!track.segments.TryGetValue(parts[0], out List<CameraKey> keys))
+                    track.segments[parts[0]] = keys = new List<CameraKey>();
                 keys.Add(new CameraKey
                 {
                     position = new Vector3(F(2), F(3), F(4)),
@@ -87,11 +97,13 @@ namespace JJBAMod.Survivors.Kira.Components
                     fov = F(11),
                 });
             }
+            return track;
         }
 
-        public static BitesTheDustCinematic Begin(CharacterBody body, Vector3 origin, Quaternion facing, float scale, Shot[] shots)
+        public static StandCinematic Begin(CharacterBody body, Vector3 origin, Quaternion facing, float scale, Shot[] shots, Track track,
+            string titleToken, Color titleColor, Color tintColor, Texture swirlTexture)
         {
-            if (track == null || track.Count == 0)
+            if (track == null || track.segments.Count == 0)
                 return null;
 
             foreach (CameraRigController rig in CameraRigController.readOnlyInstancesList)
@@ -101,12 +113,17 @@ namespace JJBAMod.Survivors.Kira.Components
                 if (!rig || rig.targetBody != body || rig.localUserViewer == null)
                     continue;
 
-                var cinematic = new GameObject("BitesTheDustCinematic").AddComponent<BitesTheDustCinematic>();
+                var cinematic = new GameObject("StandCinematic").AddComponent<StandCinematic>();
                 cinematic.rig = rig;
                 cinematic.origin = origin;
                 cinematic.facing = facing;
                 cinematic.scale = scale;
                 cinematic.shots = shots;
+                cinematic.track = track;
+                cinematic.titleToken = titleToken;
+                cinematic.titleColor = titleColor;
+                cinematic.tintColor = tintColor;
+                cinematic.swirlTexture = swirlTexture;
                 cinematic.BuildOverlay();
                 // The overlay is built before the camera is claimed, since BuildOverlay reads this
                 // rig's HUD for its font.
@@ -116,9 +133,11 @@ namespace JJBAMod.Survivors.Kira.Components
             return null;
         }
 
-        // Time reversal: hands the camera back and lets the overlay play its closing effects.
-        public void RollBack()
+        // Time reversal: hands the camera back and lets the overlay play its closing effects,
+        // flashing the given colour.
+        public void Flash(Color color)
         {
+            flashColor = color;
             // Setting rollBackTime switches Update into its closing mode. The object then destroys
             // itself about 0.9 s later, after the 0.8 s flash has faded.
             rollBackTime = age;
@@ -157,7 +176,7 @@ namespace JJBAMod.Survivors.Kira.Components
             {
                 topBar.anchorMin = new Vector2(0f, 1f - TopFraction * env);
                 bottomBar.anchorMax = new Vector2(1f, BottomFraction * env);
-                tint.color = new Color(0.85f, 0.35f, 0.75f, 0.16f * env);
+                tint.color = new Color(tintColor.r, tintColor.g, tintColor.b, tintColor.a * env);
             }
 
             // The title fades in once the first shot has played out.
@@ -167,9 +186,9 @@ namespace JJBAMod.Survivors.Kira.Components
 
             if (flash)
             {
-                // Full white at the moment of rollback, fading out afterwards.
+                // The full flash colour at the moment of rollback, fading out afterwards.
                 float t = rollBackTime < 0f ? 0f : Mathf.Clamp01((age - rollBackTime) / FlashOutSeconds);
-                flash.color = new Color(1f, 1f, 1f, rollBackTime < 0f ? 0f : 1f - t);
+                flash.color = new Color(flashColor.r, flashColor.g, flashColor.b, rollBackTime < 0f ? 0f : 1f - t);
             }
 
             if (swirl)
@@ -204,7 +223,7 @@ namespace JJBAMod.Survivors.Kira.Components
                 }
                 // A missing or empty segment leaves the camera state unchanged for this frame, so
                 // the rig keeps whatever it already holds.
-                if (!track.TryGetValue(shot.segment, out List<CameraKey> keys) || keys.Count == 0)
+                if (!track.segments.TryGetValue(shot.segment, out List<CameraKey> keys) || keys.Count == 0)
                     return;
 
                 // Example: firstFrame 10, frameCount 30, duration 2, t 1 gives frame 25; t past
@@ -253,7 +272,7 @@ namespace JJBAMod.Survivors.Kira.Components
 
             // The swirl sits behind everything else: a large square of it, spun about the
             // middle of the screen, cropped by the bars.
-            if (KiraAssets.bitesTheDustSwirlTexture)
+            if (swirlTexture)
             {
                 var go = new GameObject("Swirl", typeof(RectTransform));
                 go.transform.SetParent(overlay.transform, false);
@@ -262,7 +281,7 @@ namespace JJBAMod.Survivors.Kira.Components
                 rt.anchorMin = rt.anchorMax = new Vector2(0.5f, 0.5f);
                 rt.sizeDelta = new Vector2(2400f, 2400f);
                 swirl = go.AddComponent<RawImage>();
-                swirl.texture = KiraAssets.bitesTheDustSwirlTexture;
+                swirl.texture = swirlTexture;
                 // A uvRect wider than one tiles the texture three times across each axis, provided
                 // the texture is set to repeat.
                 swirl.uvRect = new Rect(0f, 0f, TileV, TileV);
@@ -294,12 +313,12 @@ namespace JJBAMod.Survivors.Kira.Components
                 title.font = src.font;
                 title.fontSharedMaterial = src.fontSharedMaterial;
             }
-            title.text = Language.GetString("TELTELIX_KIRA_BITESTHEDUST_TITLE");
+            title.text = RoR2.Language.GetString(titleToken);
             title.alignment = TextAlignmentOptions.Center;
             title.enableAutoSizing = true;
             title.fontSizeMin = 10f;
             title.fontSizeMax = 48f;
-            title.color = new Color(0.95f, 0.6f, 0.85f);
+            title.color = titleColor;
             title.alpha = 0f;
         }
 

@@ -1,0 +1,88 @@
+// Plain stand-in for the host (game/engine/loader/modding library), written for this project.
+using UnityEngine;
+namespace RoR2.CharacterAI;
+public class AISkillDriver : MonoBehaviour
+{
+    public enum TargetType { CurrentEnemy, CurrentLeader }
+    public enum MovementType { Stop, ChaseMoveTarget, StrafeMovetarget }
+    public enum AimType { None, AtMoveTarget, MoveDirection }
+    public enum ButtonPressType { Hold, Abstain }
+    public string customName;
+    public SkillSlot skillSlot = SkillSlot.None;
+    public RoR2.Skills.SkillDef requiredSkill;
+    public bool requireSkillReady, requireEquipmentReady, selectionRequiresTargetLoS, selectionRequiresOnGround, selectionRequiresAimTarget,
+        activationRequiresTargetLoS, activationRequiresAimTargetLoS, activationRequiresAimConfirmation, ignoreNodeGraph, shouldSprint,
+        shouldFireEquipment, resetCurrentEnemyOnNextDriverSelection, noRepeat;
+    public float minDistance, maxDistance = float.PositiveInfinity, moveInputScale = 1f, driverUpdateTimerOverride = -1f,
+        minUserHealthFraction = float.NegativeInfinity, maxUserHealthFraction = float.PositiveInfinity,
+        minTargetHealthFraction = float.NegativeInfinity, maxTargetHealthFraction = float.PositiveInfinity;
+    public int maxTimesSelected = -1;
+    public TargetType moveTargetType;
+    public MovementType movementType = MovementType.ChaseMoveTarget;
+    public AimType aimType = AimType.AtMoveTarget;
+    public ButtonPressType buttonPressType;
+    public AISkillDriver nextHighPriorityOverride;
+}
+// Runs on the master: picks the first driver whose conditions hold and drives the body's input bank.
+public class BaseAI : MonoBehaviour
+{
+    public class Target { public GameObject gameObject; public CharacterBody characterBody; }
+    public bool fullVision;
+    public float aimVectorDampTime, aimVectorMaxSpeed;
+    public Target currentEnemy { get; } = new Target();
+    public Target leader { get; } = new Target();
+    public AISkillDriver selectedSkilldriver { get; private set; }
+    public AISkillDriver[] skillDrivers => GetComponents<AISkillDriver>();
+    static void Set(Target t, CharacterBody b) { t.characterBody = b; t.gameObject = b ? b.gameObject : null; }
+    static float Fraction(CharacterBody b) => b.healthComponent ? b.healthComponent.combinedHealth / Mathf.Max(1f, b.healthComponent.fullHealth) : 1f;
+    void FixedUpdate()
+    {
+        var master = GetComponent<CharacterMaster>();
+        var body = master ? master.GetBody() : null;
+        var bank = body ? body.inputBank : null;
+        if (!bank || !body.healthComponent.alive) return;
+        var team = TeamComponent.GetObjectTeam(body.gameObject);
+        CharacterBody enemy = null;
+        float best = float.PositiveInfinity;
+        foreach (var b in CharacterBody.readOnlyInstancesList)
+        {
+            if (b == body || !b.healthComponent || !b.healthComponent.alive || TeamComponent.GetObjectTeam(b.gameObject) == team) continue;
+            float d = (b.corePosition - body.corePosition).sqrMagnitude;
+            if (d < best) { best = d; enemy = b; }
+        }
+        Set(currentEnemy, enemy);
+        var owner = master.minionOwnership ? master.minionOwnership.ownerMaster : null;
+        Set(leader, owner ? owner.GetBody() : null);
+        selectedSkilldriver = null;
+        CharacterBody target = null;
+        foreach (var d in skillDrivers)
+        {
+            target = d.moveTargetType == AISkillDriver.TargetType.CurrentEnemy ? currentEnemy.characterBody : leader.characterBody;
+            if (!target) continue;
+            float dist = (target.corePosition - body.corePosition).magnitude, user = Fraction(body), other = Fraction(target);
+            if (dist < d.minDistance || dist > d.maxDistance || user < d.minUserHealthFraction || user > d.maxUserHealthFraction
+                || other < d.minTargetHealthFraction || other > d.maxTargetHealthFraction) continue;
+            var skill = body.skillLocator ? body.skillLocator.GetSkill(d.skillSlot) : null;
+            if (d.requireSkillReady && (!skill || !skill.IsReady())) continue;
+            selectedSkilldriver = d;
+            break;
+        }
+        var sd = selectedSkilldriver;
+        var move = Vector3.zero;
+        if (sd)
+        {
+            var to = target.corePosition - body.corePosition;
+            to = new Vector3(to.x, 0f, to.z).normalized;
+            move = sd.moveInputScale * (sd.movementType == AISkillDriver.MovementType.ChaseMoveTarget ? to
+                : sd.movementType == AISkillDriver.MovementType.StrafeMovetarget ? Vector3.Cross(Vector3.up, to) : Vector3.zero);
+            if (sd.aimType == AISkillDriver.AimType.AtMoveTarget) bank.aimDirection = (target.corePosition - body.aimOrigin).normalized;
+            else if (sd.aimType == AISkillDriver.AimType.MoveDirection && move != Vector3.zero) bank.aimDirection = move.normalized;
+        }
+        bank.moveVector = move;
+        bool press = sd && sd.buttonPressType == AISkillDriver.ButtonPressType.Hold;
+        bank.skill1.PushState(press && sd.skillSlot == SkillSlot.Primary);
+        bank.skill2.PushState(press && sd.skillSlot == SkillSlot.Secondary);
+        bank.skill3.PushState(press && sd.skillSlot == SkillSlot.Utility);
+        bank.skill4.PushState(press && sd.skillSlot == SkillSlot.Special);
+    }
+}

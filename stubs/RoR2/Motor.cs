@@ -1,0 +1,105 @@
+// Plain stand-in for the host (game/engine/loader/modding library), written for this project.
+using KinematicCharacterController;
+using UnityEngine;
+namespace RoR2;
+public class InputBankTest : MonoBehaviour
+{
+    public struct ButtonState
+    {
+        public bool down, wasDown;
+        public bool justPressed => down && !wasDown;
+        public bool justReleased => !down && wasDown;
+        public void PushState(bool newState)
+        {
+            wasDown = down;
+            down = newState;
+        }
+    }
+    public Vector3 moveVector;
+    public Vector3 aimDirection = new Vector3(0f, 0f, 1f);
+    public ButtonState skill1, skill2, skill3, skill4, jump;
+    public Vector3 aimOrigin
+    {
+        get
+        {
+            var body = GetComponent<CharacterBody>();
+            return body ? body.aimOrigin : transform.position;
+        }
+    }
+    public ButtonState Button(SkillSlot slot) => slot == SkillSlot.Primary ? skill1 : slot == SkillSlot.Secondary ? skill2 : slot == SkillSlot.Utility ? skill3 : slot == SkillSlot.Special ? skill4 : default;
+    // After every step's FixedUpdates a held button is no longer just pressed, whoever pushed it (the host, or an AI each step).
+    void Update()
+    {
+        skill1.wasDown = skill1.down; skill2.wasDown = skill2.down; skill3.wasDown = skill3.down; skill4.wasDown = skill4.down; jump.wasDown = jump.down;
+    }
+}
+public class CharacterMotor : MonoBehaviour
+{
+    public const float gravity = -30f;
+    public Vector3 velocity;
+    public Vector3 moveDirection;
+    public bool disableAirControlUntilCollision;
+    public KinematicCharacterMotor Motor;
+    public bool isGrounded { get; private set; }
+    void Awake()
+    {
+        if (!Motor) Motor = GetComponent<KinematicCharacterMotor>();
+        isGrounded = transform.position.y <= 0f;
+    }
+    // Steers the horizontal velocity toward the wanted move, applies gravity, lands on the ground plane y = 0.
+    void FixedUpdate()
+    {
+        float dt = Time.fixedDeltaTime;
+        var body = GetComponent<CharacterBody>();
+        if (!disableAirControlUntilCollision || isGrounded)
+        {
+            float speed = body ? body.moveSpeed : 7f;
+            float acceleration = body && body.baseAcceleration > 0f ? body.baseAcceleration : 80f;
+            var target = moveDirection * speed;
+            var horizontal = new Vector3(velocity.x, 0f, velocity.z);
+            var change = new Vector3(target.x, 0f, target.z) - horizontal;
+            float step = acceleration * dt;
+            horizontal = change.magnitude <= step ? new Vector3(target.x, 0f, target.z) : horizontal + change.normalized * step;
+            velocity.x = horizontal.x;
+            velocity.z = horizontal.z;
+        }
+        if (!isGrounded || velocity.y > 0f) velocity.y += gravity * dt;
+        var position = transform.position + velocity * dt;
+        if (position.y <= 0f)
+        {
+            position.y = 0f;
+            if (velocity.y < 0f) velocity.y = 0f;
+            isGrounded = true;
+            disableAirControlUntilCollision = false;
+        }
+        else isGrounded = false;
+        transform.position = position;
+    }
+}
+public class CharacterDirection : MonoBehaviour
+{
+    public Vector3 moveVector;
+    public Transform targetTransform;
+    Vector3 facing = new Vector3(0f, 0f, 1f);
+    public Vector3 forward
+    {
+        get => facing;
+        set
+        {
+            value.y = 0f;
+            if (value == Vector3.zero) return;
+            facing = value.normalized;
+            var target = targetTransform;
+            if (!target) { var locator = GetComponent<ModelLocator>(); target = locator && locator.modelTransform ? locator.modelTransform : transform; }
+            target.rotation = Quaternion.LookRotation(facing);
+        }
+    }
+    void FixedUpdate()
+    {
+        if (moveVector != Vector3.zero) forward = moveVector;
+    }
+}
+public class CameraTargetParams : MonoBehaviour
+{
+    public float fovOverride = -1f;
+}

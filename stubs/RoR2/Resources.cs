@@ -1,0 +1,143 @@
+// Plain stand-in for the host (game/engine/loader/modding library), written for this project.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using EntityStates;
+using RoR2.CharacterAI;
+using RoR2.ContentManagement;
+using RoR2.Projectile;
+using UnityEngine;
+using UnityEngine.Networking;
+using Object = UnityEngine.Object;
+namespace RoR2;
+// The game's own assets, built in code on first load as prefabs (no messages run on them) and cached.
+public static class LegacyResourcesAPI
+{
+    const string Bodies = "Prefabs/CharacterBodies/", Masters = "Prefabs/CharacterMasters/", Grenade = "Prefabs/Projectiles/CommandoGrenadeProjectile";
+    static readonly string[] effects = { "Prefabs/Effects/OmniEffect/OmniExplosionVFX", "Prefabs/Effects/ImpactEffects/HitsparkCommando", "Prefabs/Effects/CommandoSwingEffect" };
+    static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+    public static T Load<T>(string path) where T : Object
+    {
+        if (!cache.TryGetValue(path, out var asset) || !asset) cache[path] = asset = Build(path);
+        return asset as T;
+    }
+    static Object Build(string path)
+    {
+        string name = path.Substring(path.LastIndexOf('/') + 1);
+        switch (path)
+        {
+            case Bodies + "CommandoBody": return Body(name, "COMMANDO_BODY_NAME", 110f, 7f, false);
+            case Bodies + "BeetleBody": return Body(name, "BEETLE_BODY_NAME", 80f, 6f, true);
+            case Masters + "BeetleMaster": return Master(name, "BeetleBody");
+            case Masters + "CommandoMonsterMaster": return Master(name, "CommandoBody");
+            case "Prefabs/NetworkedObjects/SurvivorPod": return Prefab(name, typeof(NetworkIdentity));
+            case "Prefabs/Crosshair/StandardCrosshair": return Prefab(name);
+            case Grenade: return GrenadePrefab(name);
+        }
+        if (path.StartsWith("Prefabs/Effects/")) return Prefab(name, typeof(EffectComponent));
+        if (path.StartsWith("BuffDefs/")) return typeof(RoR2Content.Buffs).GetField(name, BindingFlags.Public | BindingFlags.Static)?.GetValue(null) as BuffDef;
+        return path.StartsWith("Shaders/") ? Shader.Find(path) : null;
+    }
+    // The same objects as RoR2Content.Buffs.
+    static IEnumerable<BuffDef> GameBuffs() => typeof(RoR2Content.Buffs).GetFields(BindingFlags.Public | BindingFlags.Static).Select(f => f.GetValue(null)).OfType<BuffDef>();
+    static GameObject Prefab(string name, params Type[] components)
+    {
+        var root = new GameObject(name) { isPrefab = true };
+        foreach (var type in components) root.AddComponent(type);
+        return root;
+    }
+    static GameObject Child(GameObject parent, string name)
+    {
+        var child = new GameObject(name);
+        child.transform.SetParent(parent.transform, false);
+        return child;
+    }
+    static EntityStateMachine Machine(GameObject root, string name, Type main, Type initial)
+    {
+        var machine = root.AddComponent<EntityStateMachine>();
+        machine.customName = name;
+        machine.mainStateType = new SerializableEntityStateType(main);
+        machine.initialStateType = new SerializableEntityStateType(initial);
+        return machine;
+    }
+    static GameObject Body(string name, string token, float health, float speed, bool beetle)
+    {
+        var root = Prefab(name, typeof(NetworkIdentity), typeof(CharacterBody), typeof(HealthComponent), typeof(TeamComponent), typeof(InputBankTest),
+            typeof(KinematicCharacterController.KinematicCharacterMotor), typeof(CharacterMotor), typeof(CharacterDirection), typeof(CameraTargetParams), typeof(SkillLocator));
+        var model = Child(root, beetle ? "mdlBeetle" : "mdlCommando");
+        var body = root.GetComponent<CharacterBody>();
+        body.baseNameToken = token;
+        body.baseMaxHealth = health;
+        body.levelMaxHealth = health * 0.3f;
+        body.baseRegen = 1f;
+        body.baseMoveSpeed = speed;
+        body.levelDamage = 2.4f;
+        body._defaultCrosshairPrefab = Load<GameObject>("Prefabs/Crosshair/StandardCrosshair");
+        if (!beetle) body.preferredPodPrefab = Load<GameObject>("Prefabs/NetworkedObjects/SurvivorPod");
+        root.GetComponent<CharacterDirection>().targetTransform = model.transform;
+        var locator = root.GetComponent<SkillLocator>();
+        var skills = new[] { "Primary", "Secondary", "Utility", "Special" }.Select(n => { var s = root.AddComponent<GenericSkill>(); s.skillName = n; return s; }).ToArray();
+        (locator.primary, locator.secondary, locator.utility, locator.special) = (skills[0], skills[1], skills[2], skills[3]);
+        Machine(root, "Body", typeof(GenericCharacterMain), typeof(SpawnTeleporterState));
+        Machine(root, "Weapon", typeof(Idle), typeof(Idle));
+        root.AddComponent<CharacterDeathBehavior>().deathState = new SerializableEntityStateType(typeof(GenericCharacterDeath));
+        root.AddComponent<SetStateOnHurt>();
+        root.AddComponent<SfxLocator>();
+        var modelLocator = root.AddComponent<ModelLocator>();
+        modelLocator.modelTransform = modelLocator.modelBaseTransform = model.transform;
+        var characterModel = model.AddComponent<CharacterModel>();
+        characterModel.body = body;
+        model.AddComponent<ChildLocator>();
+        model.AddComponent<Animator>();
+        var group = model.AddComponent<HurtBoxGroup>();
+        var hurtBoxObject = Child(model, "MainHurtbox");
+        var capsule = hurtBoxObject.AddComponent<CapsuleCollider>();
+        capsule.center = new Vector3(0f, 1f, 0f);
+        capsule.radius = beetle ? 0.8f : 0.5f;
+        capsule.height = 2f;
+        var hurtBox = hurtBoxObject.AddComponent<HurtBox>();
+        hurtBox.healthComponent = root.GetComponent<HealthComponent>();
+        hurtBox.hurtBoxGroup = group;
+        hurtBox.isBullseye = true;
+        group.hurtBoxes = new[] { group.mainHurtBox = hurtBox };
+        if (!beetle) return root;
+        var renderer = Child(model, "BeetleMesh").AddComponent<SkinnedMeshRenderer>();
+        characterModel.baseRendererInfos = new[] { new CharacterModel.RendererInfo { renderer = renderer } };
+        model.AddComponent<FootstepHandler>();
+        model.AddComponent<ModelSkinController>();
+        return root;
+    }
+    // A monster master: its AI chases the nearest enemy.
+    static GameObject Master(string name, string bodyName)
+    {
+        var root = Prefab(name, typeof(NetworkIdentity), typeof(Inventory), typeof(CharacterMaster), typeof(BaseAI), typeof(AISkillDriver));
+        root.GetComponent<CharacterMaster>().bodyPrefab = Load<GameObject>(Bodies + bodyName);
+        root.GetComponent<AISkillDriver>().customName = "ChaseEnemy";
+        return root;
+    }
+    static GameObject GrenadePrefab(string name)
+    {
+        var root = Prefab(name, typeof(NetworkIdentity), typeof(Rigidbody), typeof(ProjectileController), typeof(ProjectileDamage), typeof(SphereCollider),
+            typeof(ProjectileSimple), typeof(ProjectileImpactExplosion));
+        root.GetComponent<SphereCollider>().radius = 0.5f;
+        root.GetComponent<ProjectileSimple>().desiredForwardSpeed = 40f;
+        var explosion = root.GetComponent<ProjectileImpactExplosion>();
+        explosion.blastRadius = 11f;
+        explosion.destroyOnWorld = true;
+        explosion.impactEffect = Load<GameObject>(effects[0]);
+        return root;
+    }
+    // The game's own content pack.
+    internal static ContentPack GamePack()
+    {
+        var pack = new ContentPack { identifier = "RoR2.BaseContent" };
+        pack.bodyPrefabs.AddRange(new[] { "CommandoBody", "BeetleBody" }.Select(n => Load<GameObject>(Bodies + n)));
+        pack.masterPrefabs.AddRange(new[] { "BeetleMaster", "CommandoMonsterMaster" }.Select(n => Load<GameObject>(Masters + n)));
+        pack.projectilePrefabs.Add(Load<GameObject>(Grenade));
+        pack.effectDefs.AddRange(effects.Select(p => new EffectDef(Load<GameObject>(p))));
+        pack.buffDefs.AddRange(GameBuffs());
+        pack.entityStateTypes.AddRange(new[] { typeof(Idle), typeof(GenericCharacterMain), typeof(SpawnTeleporterState), typeof(GenericCharacterDeath), typeof(StunState) });
+        return pack;
+    }
+}

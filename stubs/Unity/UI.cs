@@ -1,0 +1,61 @@
+// Plain stand-in for the host (game/engine/loader/modding library), written for this project.
+using System.Collections.Generic;
+using UnityEngine;
+namespace UnityEngine.Rendering
+{
+    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+}
+namespace UnityEngine.AddressableAssets
+{
+    public struct AsyncOperationHandle<T> { public T WaitForCompletion() => default; }
+    // Finds nothing: the game's addressable content is not in the stand-in.
+    public static class Addressables { public static AsyncOperationHandle<T> LoadAssetAsync<T>(object key) => default; }
+}
+namespace UnityEngine.UI
+{
+    [RequireComponent(typeof(RectTransform))]
+    public class Graphic : Behaviour
+    {
+        public Color color = Color.white;
+        public bool raycastTarget = true;
+        public RectTransform rectTransform => transform as RectTransform;
+    }
+    public class Image : Graphic { public Sprite sprite; }
+    public class RawImage : Graphic { public Texture texture; public Rect uvRect = new(0, 0, 1, 1); }
+    public class CanvasScaler : Behaviour
+    {
+        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
+        public ScaleMode uiScaleMode;
+    }
+}
+namespace TMPro
+{
+    public enum TextAlignmentOptions { TopLeft, Top, Left, Center, Right, Bottom }
+    public class TMP_FontAsset : ScriptableObject { }
+    public class TextMeshProUGUI : UnityEngine.UI.Graphic
+    {
+        public string text = "";
+        public TMP_FontAsset font;
+        public Material fontSharedMaterial;
+        public TextAlignmentOptions alignment;
+        public bool enableAutoSizing;
+        public float fontSizeMin = 18f, fontSizeMax = 72f;
+        public float alpha { get => color.a; set => color.a = value; }
+    }
+}
+namespace KinematicCharacterController
+{
+    public class KinematicCharacterMotor : MonoBehaviour
+    {
+        // The body's own motor leaves the ground by its upward velocity.
+        public void ForceUnground(float time = 0.1f) { }
+    }
+}
+public class AkGameObj : MonoBehaviour { }
+// Stand-in sound engine: records what is posted and loaded.
+public static class AkSoundEngine
+{
+    public static List<string> posted = new(), banks = new();
+    public static uint PostEvent(string eventName, GameObject gameObject) { posted.Add(eventName); return (uint)posted.Count; }
+    public static void LoadBank(string path) => banks.Add(path);
+}
