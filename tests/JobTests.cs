@@ -1,5 +1,3 @@
-using System.IO;
-using Example;
 using Xunit;
 
 namespace Tests
@@ -9,10 +7,8 @@ namespace Tests
         [Fact]
         public void Load_PutsKiraInTheSurvivorList()
         {
-            var output = new StringWriter();
-            using (var host = new Host(output))
-                host.Load();
-            Assert.Contains("survivor 100: Yoshikage Kira, Killer Queen", output.ToString());
+            using (var game = new Game())
+                Assert.Contains("survivor 100: Yoshikage Kira, Killer Queen", game.Log);
         }
     }
 }
