@@ -12,7 +12,7 @@ using RoR2.ContentManagement;
 using RoR2.UI;
 using TMPro;
 using UnityEngine;
-
+using Object = UnityEngine.Object;
 namespace Example;
 
 // The game's part: loads the plugins, starts a run as Kira and plays commands on it.
@@ -22,8 +22,8 @@ public class Host : IDisposable
     static bool loaded;
     readonly TextWriter output;
     readonly string folder;
-    readonly Dictionary<CharacterBody, int> ids = new Dictionary<CharacterBody, int>();
-    readonly HashSet<string> overlays = new HashSet<string>();
+    readonly Dictionary<CharacterBody, int> ids = new();
+    readonly HashSet<string> overlays = new();
     bool cameraTaken;
     int errors;
     public bool Echo;
@@ -33,45 +33,35 @@ public class Host : IDisposable
 
     public Host(TextWriter output, string folder = null)
     {
-        this.output = output;
-        this.folder = folder ?? AppContext.BaseDirectory;
-        GlobalEventManager.onServerDamageDealt += OnDamage;
-        GlobalEventManager.onCharacterDeathGlobal += OnDeath;
-        AchievementManager.onAchievementGranted += OnAchievement;
-        UserProfile.onUnlockableGranted += OnUnlockable;
+        (this.output, this.folder) = (output, folder ?? AppContext.BaseDirectory);
+        GlobalEventManager.onServerDamageDealt += OnDamage; GlobalEventManager.onCharacterDeathGlobal += OnDeath;
+        AchievementManager.onAchievementGranted += OnAchievement; UserProfile.onUnlockableGranted += OnUnlockable;
     }
-
     public void Dispose()
     {
-        GlobalEventManager.onServerDamageDealt -= OnDamage;
-        GlobalEventManager.onCharacterDeathGlobal -= OnDeath;
-        AchievementManager.onAchievementGranted -= OnAchievement;
-        UserProfile.onUnlockableGranted -= OnUnlockable;
+        GlobalEventManager.onServerDamageDealt -= OnDamage; GlobalEventManager.onCharacterDeathGlobal -= OnDeath;
+        AchievementManager.onAchievementGranted -= OnAchievement; UserProfile.onUnlockableGranted -= OnUnlockable;
     }
-
     void Say(string text) => output.WriteLine(text);
     static string F(float f) => f.ToString("0.##", CultureInfo.InvariantCulture);
     static string V(Vector3 v) => $"({F(v.x)} {F(v.y)} {F(v.z)})";
     static string T(string token) => token == null ? "-" : RoR2.Language.GetString(token);
+    static float N(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+    static Vector3 Spot(string[] a, int i) => new(N(a[i]), N(a[i + 1]), N(a[i + 2]));
 
     // Plugins and content load once per process, as in the game.
     public void Load()
     {
-        if (!loaded)
+        if (!loaded) { loaded = true; LoadPlugins(); ContentManager.LoadContent(); }
+        foreach (var s in SurvivorCatalog.orderedSurvivorDefs)
         {
-            loaded = true;
-            LoadPlugins();
-            ContentManager.LoadContent();
-        }
-        foreach (SurvivorDef s in SurvivorCatalog.orderedSurvivorDefs)
-        {
-            CharacterBody b = s.bodyPrefab.GetComponent<CharacterBody>();
+            var b = s.bodyPrefab.GetComponent<CharacterBody>();
             Say($"survivor {s.desiredSortPosition}: {T(s.displayNameToken)}, {T(b.subtitleNameToken)}, portrait {(b.portraitIcon ? b.portraitIcon.name : "-")}, colour {s.primaryColor}");
         }
-        GameObject kira = BodyCatalog.FindBodyPrefab(KiraBody);
+        var kira = BodyCatalog.FindBodyPrefab(KiraBody);
         if (!kira) throw new InvalidOperationException("Kira is not loaded");
         Say($"Kira's loadout: passive {T(kira.GetComponent<SkillLocator>().passiveSkill.skillNameToken)}");
-        foreach (GenericSkill s in kira.GetComponents<GenericSkill>()) Say($"  {Slot(s)}: {SkillName(s)}");
+        foreach (var s in kira.GetComponents<GenericSkill>()) Say($"  {Slot(s)}: {SkillName(s)}");
     }
 
     // The mod loader: each BaseUnityPlugin with BepInPlugin in the folder's assemblies, dependencies first.
@@ -81,21 +71,17 @@ public class Host : IDisposable
         var pending = new List<(Type type, BepInPlugin meta, string path)>();
         string stubs = typeof(BaseUnityPlugin).Assembly.GetName().Name;
         foreach (string path in Directory.GetFiles(folder, "*.dll").OrderBy(p => p))
-        {
-            Assembly asm;
             try
             {
                 string name = AssemblyName.GetAssemblyName(path).Name;
-                asm = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(x => x.GetName().Name == name) ?? Assembly.LoadFrom(path);
+                var asm = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(x => x.GetName().Name == name) ?? Assembly.LoadFrom(path);
                 if (!asm.GetReferencedAssemblies().Any(r => r.Name == stubs)) continue;
                 Type[] types;
-                try { types = asm.GetTypes(); }
-                catch (ReflectionTypeLoadException e) { types = e.Types; }
-                foreach (Type t in types)
+                try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types; }
+                foreach (var t in types)
                     if (t != null && t.GetCustomAttribute<BepInPlugin>() is BepInPlugin meta && typeof(BaseUnityPlugin).IsAssignableFrom(t)) pending.Add((t, meta, path));
             }
             catch (Exception) { }
-        }
         pending = pending.OrderBy(p => p.meta.GUID).ToList();
         var started = new HashSet<string>();
         for (bool progress = true; progress;)
@@ -111,19 +97,18 @@ public class Host : IDisposable
                 if (missing == null && deps.Any(d => Waiting(d.Item1))) continue;
                 pending.Remove(p);
                 progress = true;
-                if (missing != null) Say($"plugin {p.meta.GUID} skipped: missing dependency {missing}");
-                else
-                    try
-                    {
-                        // Info is set before Awake, which runs when the object turns active
-                        var go = new GameObject(p.meta.GUID);
-                        go.SetActive(false);
-                        ((BaseUnityPlugin)go.AddComponent(p.type)).Info = new PluginInfo { Location = p.path, Metadata = p.meta };
-                        go.SetActive(true);
-                        started.Add(p.meta.GUID);
-                        Say($"plugin {p.meta.Name} {p.meta.Version} loaded from {Path.GetFileName(p.path)}");
-                    }
-                    catch (Exception e) { Say($"plugin {p.meta.GUID} failed: {(e.InnerException ?? e).Message}"); }
+                if (missing != null) { Say($"plugin {p.meta.GUID} skipped: missing dependency {missing}"); continue; }
+                try
+                {
+                    // Info is set before Awake, which runs when the object turns active
+                    var go = new GameObject(p.meta.GUID);
+                    go.SetActive(false);
+                    ((BaseUnityPlugin)go.AddComponent(p.type)).Info = new PluginInfo { Location = p.path, Metadata = p.meta };
+                    go.SetActive(true);
+                    started.Add(p.meta.GUID);
+                    Say($"plugin {p.meta.Name} {p.meta.Version} loaded from {Path.GetFileName(p.path)}");
+                }
+                catch (Exception e) { Say($"plugin {p.meta.GUID} failed: {(e.InnerException ?? e).Message}"); }
             }
         }
         foreach (var p in pending) Say($"plugin {p.meta.GUID} skipped: dependency cycle");
@@ -135,17 +120,13 @@ public class Host : IDisposable
         User = LocalUserManager.GetFirstLocalUser();
         AchievementManager.Install(User);
         NewRun(DifficultyIndex.Normal);
-        HUD hud = new GameObject("HUD").AddComponent<HUD>();
+        var hud = new GameObject("HUD").AddComponent<HUD>();
         hud.mainContainer = new GameObject("MainContainer");
         hud.mainContainer.transform.SetParent(hud.transform, false);
         Rig = new GameObject("CameraRig").AddComponent<CameraRigController>();
-        Rig.hud = hud;
-        Rig.localUserViewer = User;
-        User.cameraRigController = Rig;
-        var go = new GameObject("PlayerMaster", typeof(Inventory), typeof(PlayerCharacterMasterController));
-        CharacterMaster master = User.cachedMaster = go.AddComponent<CharacterMaster>();
-        master.bodyPrefab = BodyCatalog.FindBodyPrefab(KiraBody);
-        master.teamIndex = TeamIndex.Player;
+        (Rig.hud, Rig.localUserViewer, User.cameraRigController) = (hud, User, Rig);
+        var master = User.cachedMaster = new GameObject("PlayerMaster", typeof(Inventory), typeof(PlayerCharacterMasterController)).AddComponent<CharacterMaster>();
+        (master.bodyPrefab, master.teamIndex) = (BodyCatalog.FindBodyPrefab(KiraBody), TeamIndex.Player);
         Rig.targetBody = User.cachedBody = Kira = master.SpawnBody(Vector3.zero, Quaternion.identity);
         Label(Kira);
         // the spawn state runs out before the player acts
@@ -153,11 +134,10 @@ public class Host : IDisposable
         for (int i = 0; i < 250 && !machine.IsInMainState(); i++) Step();
         Say($"run started: {Label(Kira)} at {V(Kira.transform.position)}, camera on {Label(Rig.targetBody)}");
     }
-
     static RoR2.Run NewRun(DifficultyIndex difficulty)
     {
-        if (RoR2.Run.instance) UnityEngine.Object.DestroyImmediate(RoR2.Run.instance.gameObject);
-        RoR2.Run run = new GameObject("Run").AddComponent<RoR2.Run>();
+        if (RoR2.Run.instance) Object.DestroyImmediate(RoR2.Run.instance.gameObject);
+        var run = new GameObject("Run").AddComponent<RoR2.Run>();
         run.selectedDifficulty = difficulty;
         return run;
     }
@@ -165,7 +145,7 @@ public class Host : IDisposable
     // One command; false on quit.
     public bool Run(string line)
     {
-        string[] a = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+        var a = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
         if (a.Length == 0 || a[0].StartsWith("#")) return true;
         if (Echo) Say("> " + line);
         try
@@ -175,13 +155,16 @@ public class Host : IDisposable
                 case "quit": return false;
                 case "spawn": Spawn(a); break;
                 case "aim":
-                    Vector3 at = a[1] == "nearest" ? Enemies().OrderBy(b => (b.corePosition - Kira.corePosition).sqrMagnitude).First().corePosition : Spot(a, 1);
+                    var at = a[1] == "nearest" ? Enemies().OrderBy(b => (b.corePosition - Kira.corePosition).sqrMagnitude).First().corePosition : Spot(a, 1);
                     Kira.inputBank.aimDirection = (at - Kira.aimOrigin).normalized;
                     break;
                 case "move": Kira.inputBank.moveVector = new Vector3(N(a[1]), 0f, N(a[2])); break;
                 case "press": case "hold": case "release": Button(a[0], a[1].ToLowerInvariant()); break;
                 case "wait": for (float t = N(a[1]); t > 0.0001f; t -= Time.fixedDeltaTime) Step(); break;
-                case "hit": Hit(N(a[1])); break;
+                case "hit": // the first living enemy hits Kira
+                    var enemy = Enemies().FirstOrDefault()?.gameObject;
+                    Kira.healthComponent.TakeDamage(new DamageInfo { damage = N(a[1]), attacker = enemy, inflictor = enemy, position = Kira.corePosition, procCoefficient = 1f });
+                    break;
                 case "give": Give(a[1], a.Length > 2 ? int.Parse(a[2]) : 1); break;
                 case "status": Status(); break;
                 case "end": End(a[1].ToLowerInvariant(), a[2].ToLowerInvariant()); break;
@@ -190,22 +173,19 @@ public class Host : IDisposable
         }
         catch (Exception e)
         {
-            bool unreadable = e is FormatException || e is IndexOutOfRangeException || e is OverflowException || e is ArgumentException;
-            Say(unreadable ? $"cannot read \"{line}\": {e.Message}" : $"error in \"{line}\": {e.GetType().Name}: {e.Message}");
+            Say(e is FormatException || e is IndexOutOfRangeException || e is OverflowException || e is ArgumentException
+                ? $"cannot read \"{line}\": {e.Message}" : $"error in \"{line}\": {e.GetType().Name}: {e.Message}");
         }
         return true;
     }
-
-    static float N(string s) => float.Parse(s, CultureInfo.InvariantCulture);
-    static Vector3 Spot(string[] a, int i) => new Vector3(N(a[i]), N(a[i + 1]), N(a[i + 2]));
 
     // One engine step, then what it brought: new bodies, the camera taken or given back, the overlay's text, errors.
     void Step()
     {
         World.Step(Time.fixedDeltaTime);
-        foreach (CharacterBody b in Bodies().Where(b => !ids.ContainsKey(b)))
+        foreach (var b in Bodies().Where(b => !ids.ContainsKey(b)))
         {
-            CharacterMaster owner = b.master && b.master.minionOwnership ? b.master.minionOwnership.ownerMaster : null;
+            var owner = b.master && b.master.minionOwnership ? b.master.minionOwnership.ownerMaster : null;
             Say($"{(owner ? "summon" : "appears")}: {Label(b)}{(owner ? " by " + Label(owner.GetBody()) : "")} at {V(b.transform.position)}");
         }
         for (errors = Math.Min(errors, World.errors.Count); errors < World.errors.Count; errors++) Say("error: " + World.errors[errors].Message);
@@ -215,41 +195,34 @@ public class Host : IDisposable
             overlays.Clear();
             Say(cameraTaken ? $"camera taken over by {Rig.overrideCam.GetType().Name}" : "camera given back");
         }
-        if (!cameraTaken) return;
-        foreach (GameObject go in World.Objects)
-            if (go.GetComponent<TextMeshProUGUI>() is TextMeshProUGUI text && text && go.name != "StandGauge" && !string.IsNullOrEmpty(text.text) && overlays.Add(text.text))
-                Say("overlay title: " + text.text);
+        if (cameraTaken)
+            foreach (var go in World.Objects)
+                if (go.GetComponent<TextMeshProUGUI>() is TextMeshProUGUI text && text && go.name != "StandGauge" && !string.IsNullOrEmpty(text.text) && overlays.Add(text.text))
+                    Say("overlay title: " + text.text);
     }
-
     static List<CharacterBody> Bodies() => CharacterBody.readOnlyInstancesList.ToList();
     static IEnumerable<CharacterBody> Enemies() => Bodies().Where(b => b.teamComponent.teamIndex != TeamIndex.Player && b.healthComponent.alive);
-
     string Label(CharacterBody b)
     {
         if (!b) return "nobody";
         if (!ids.TryGetValue(b, out int id)) ids[b] = id = ids.Count + 1;
         return b.name.Replace("(Clone)", "") + "#" + id;
     }
-
     string Who(GameObject go) => !go ? "world" : go.GetComponent<CharacterBody>() is CharacterBody b && b ? Label(b) : go.name;
 
     // spawn NAME [TEAM] [X Y Z]: a body (no AI) or a master (its body, with AI)
     void Spawn(string[] a)
     {
         string name = char.ToUpperInvariant(a[1][0]) + a[1].Substring(1);
-        TeamIndex team = a.Length > 2 ? (TeamIndex)Enum.Parse(typeof(TeamIndex), a[2], true) : TeamIndex.Monster;
-        Vector3 at = a.Length > 5 ? Spot(a, 3) : Kira.transform.position + Kira.inputBank.aimDirection * 10f;
-        GameObject prefab = BodyCatalog.FindBodyPrefab(name) ?? BodyCatalog.FindBodyPrefab(name + "Body");
+        var team = a.Length > 2 ? (TeamIndex)Enum.Parse(typeof(TeamIndex), a[2], true) : TeamIndex.Monster;
+        var at = a.Length > 5 ? Spot(a, 3) : Kira.transform.position + Kira.inputBank.aimDirection * 10f;
+        var prefab = BodyCatalog.FindBodyPrefab(name) ?? BodyCatalog.FindBodyPrefab(name + "Body");
         CharacterBody body;
-        if (prefab)
-        {
-            body = UnityEngine.Object.Instantiate(prefab, at, Quaternion.identity).GetComponent<CharacterBody>();
-            body.teamComponent.teamIndex = team;
-        }
+        if (prefab) (body = Object.Instantiate(prefab, at, Quaternion.identity).GetComponent<CharacterBody>()).teamComponent.teamIndex = team;
         else
         {
             prefab = MasterCatalog.FindMasterPrefab(name) ?? MasterCatalog.FindMasterPrefab(name + "Master") ?? throw new FormatException("no body or master " + a[1]);
-            CharacterMaster master = UnityEngine.Object.Instantiate(prefab).GetComponent<CharacterMaster>();
+            var master = Object.Instantiate(prefab).GetComponent<CharacterMaster>();
             master.teamIndex = team;
             body = master.SpawnBody(at, Quaternion.identity);
         }
@@ -259,15 +232,12 @@ public class Host : IDisposable
     // The four input buttons, and the keys of the two extra slots; a press is down for one step.
     void Button(string how, string skill)
     {
-        KeyCode key = skill == "standspecial" ? KeyCode.F : skill == "ultimate" ? KeyCode.V : KeyCode.None;
+        var key = skill == "standspecial" ? KeyCode.F : skill == "ultimate" ? KeyCode.V : KeyCode.None;
         if (key == KeyCode.None) ButtonOf(Kira.inputBank, skill).PushState(how != "release");
         else if (how == "release") Input.Release(key);
         else Input.Press(key);
-        if (how != "press") return;
-        Step();
-        Button("release", skill);
+        if (how == "press") { Step(); Button("release", skill); }
     }
-
     static ref InputBankTest.ButtonState ButtonOf(InputBankTest bank, string skill)
     {
         switch (skill)
@@ -279,16 +249,9 @@ public class Host : IDisposable
         }
         throw new FormatException("no skill " + skill);
     }
-
-    void Hit(float damage)
-    {
-        GameObject enemy = Enemies().FirstOrDefault()?.gameObject;
-        Kira.healthComponent.TakeDamage(new DamageInfo { damage = damage, attacker = enemy, inflictor = enemy, position = Kira.corePosition, procCoefficient = 1f });
-    }
-
     void Give(string item, int count)
     {
-        ItemIndex index = ItemCatalog.FindItemIndex(item);
+        var index = ItemCatalog.FindItemIndex(item);
         if (index == ItemIndex.None) throw new FormatException("no item " + item);
         User.cachedMaster.inventory.GiveItem(index, count);
         Say($"given {count} {item} (now {User.cachedMaster.inventory.GetItemCount(index)})");
@@ -297,11 +260,11 @@ public class Host : IDisposable
     // A run at the difficulty ends now.
     void End(string how, string difficulty)
     {
-        string[] names = { "drizzle", "rainstorm", "monsoon" };
-        DifficultyIndex index = Array.IndexOf(names, difficulty) is int i && i >= 0 ? (DifficultyIndex)i : (DifficultyIndex)Enum.Parse(typeof(DifficultyIndex), difficulty, true);
-        GameEndingDef ending = how == "win" ? RoR2Content.GameEndings.MainEnding : how == "obliterate" ? RoR2Content.GameEndings.ObliterationEnding
+        int i = Array.IndexOf(new[] { "drizzle", "rainstorm", "monsoon" }, difficulty);
+        var index = i >= 0 ? (DifficultyIndex)i : (DifficultyIndex)Enum.Parse(typeof(DifficultyIndex), difficulty, true);
+        var ending = how == "win" ? RoR2Content.GameEndings.MainEnding : how == "obliterate" ? RoR2Content.GameEndings.ObliterationEnding
             : how == "lose" ? RoR2Content.GameEndings.StandardLoss : throw new FormatException("end win|obliterate|lose DIFFICULTY");
-        RoR2.Run run = NewRun(index);
+        var run = NewRun(index);
         Say($"run ends: {ending.cachedName}, {index} (coefficient {F(run.difficultyCoefficient)})");
         run.BeginGameOver(ending);
     }
@@ -309,31 +272,26 @@ public class Host : IDisposable
     void Status()
     {
         Say($"time {F(Time.fixedTime)}");
-        foreach (CharacterBody b in Bodies())
+        foreach (var b in Bodies())
         {
-            HealthComponent h = b.healthComponent;
-            string buffs = string.Join(", ", b.Buffs.Select(d => $"{d.name} x{b.GetBuffCount(d)}"));
-            Say($"  {Label(b)} {b.teamComponent.teamIndex} at {V(b.transform.position)} health {F(h.health)}/{F(h.fullHealth)} shield {F(h.shield)} buffs [{buffs}]");
+            var h = b.healthComponent;
+            Say($"  {Label(b)} {b.teamComponent.teamIndex} at {V(b.transform.position)} health {F(h.health)}/{F(h.fullHealth)} shield {F(h.shield)} buffs [{string.Join(", ", b.Buffs.Select(d => $"{d.name} x{b.GetBuffCount(d)}"))}]");
         }
         if (!Kira) { Say("Kira is gone"); return; }
-        StandUser stand = Kira.GetComponent<StandUser>();
+        var stand = Kira.GetComponent<StandUser>();
         Say($"gauge {F(stand.Gauge)}/{F(stand.MaxGauge)}{(stand.IsBroken ? " broken" : "")}{(stand.IsSealed ? " sealed" : "")}");
-        foreach (GenericSkill s in Kira.GetComponents<GenericSkill>())
-            Say($"  {Slot(s)} {SkillName(s)}: stock {s.stock}/{s.maxStock}, cooldown {F(s.cooldownRemaining)}");
-        TextMeshProUGUI gauge = Rig.hud.GetComponentsInChildren<TextMeshProUGUI>(true).FirstOrDefault(t => t.name == "StandGauge");
+        foreach (var s in Kira.GetComponents<GenericSkill>()) Say($"  {Slot(s)} {SkillName(s)}: stock {s.stock}/{s.maxStock}, cooldown {F(s.cooldownRemaining)}");
+        var gauge = Rig.hud.GetComponentsInChildren<TextMeshProUGUI>(true).FirstOrDefault(t => t.name == "StandGauge");
         Say("hud: " + (gauge ? gauge.text : "-"));
     }
-
     static string SkillName(GenericSkill s) => T((s.skillDef ? s.skillDef : s.skillFamily.variants[0].skillDef).skillNameToken);
-
     static string Slot(GenericSkill s)
     {
-        SkillLocator l = s.GetComponent<SkillLocator>();
-        ExtraSkillSlot extra = s.GetComponent<ExtraSkillSlot>();
+        var l = s.GetComponent<SkillLocator>();
+        var extra = s.GetComponent<ExtraSkillSlot>();
         return s == l.primary ? "primary" : s == l.secondary ? "secondary" : s == l.utility ? "utility" : s == l.special ? "special"
             : s == extra.standSpecial ? "standspecial" : s == extra.skill ? "ultimate" : s.skillName;
     }
-
     void OnDamage(DamageReport r) => Say($"damage: {Who(r.attacker)} -> {Label(r.victimBody)} {F(r.damageDealt)} (health {F(r.victim.health)}, shield {F(r.victim.shield)})");
     void OnDeath(DamageReport r) => Say($"death: {Label(r.victimBody)} by {Who(r.attacker)}");
     void OnAchievement(string id) => Say("achievement granted: " + id);

@@ -15,12 +15,12 @@ namespace BepInEx
         public Version Version;
         public BepInPlugin(string guid, string name, string version) => (GUID, Name, Version) = (guid, name, new Version(version));
     }
+    // The loader reads the arguments.
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class BepInDependency : Attribute
     {
-        public enum DependencyFlags { HardDependency = 1, SoftDependency = 2 }
-        public string DependencyGUID;
-        public BepInDependency(string guid, DependencyFlags flags = DependencyFlags.HardDependency) => DependencyGUID = guid;
+        public enum DependencyFlags { HardDependency = 1 }
+        public BepInDependency(string guid, DependencyFlags flags = DependencyFlags.HardDependency) { }
     }
     public class PluginInfo { public BepInPlugin Metadata; public string Location; }
     // Stand-in: where plugins' config files go; the loader may change it.
@@ -42,11 +42,8 @@ namespace BepInEx.Logging
     {
         public string SourceName;
         public ManualLogSource(string name) => SourceName = name;
-        void Log(string level, object data) => Console.WriteLine($"[{level}:{SourceName}] {data}");
-        public void LogInfo(object data) => Log("Info", data);
-        public void LogWarning(object data) => Log("Warning", data);
-        public void LogError(object data) => Log("Error", data);
-        public void LogDebug(object data) => Log("Debug", data);
+        public void LogWarning(object data) => Console.WriteLine($"[Warning:{SourceName}] {data}");
+        public void LogError(object data) => Console.WriteLine($"[Error:{SourceName}] {data}");
     }
 }
 namespace BepInEx.Configuration

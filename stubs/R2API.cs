@@ -32,11 +32,8 @@ namespace R2API
 }
 namespace R2API.Utils
 {
-    public enum CompatibilityLevel { NoNeedForSync, EveryoneMustHaveMod }
-    public enum VersionStrictness { DifferentModVersionsAreOk, EveryoneNeedSameModVersion }
+    public enum CompatibilityLevel { EveryoneMustHaveMod }
+    public enum VersionStrictness { EveryoneNeedSameModVersion }
     [System.AttributeUsage(System.AttributeTargets.Assembly | System.AttributeTargets.Class)]
-    public class NetworkCompatibility : System.Attribute
-    {
-        public NetworkCompatibility(CompatibilityLevel compatibility = CompatibilityLevel.EveryoneMustHaveMod, VersionStrictness versionStrictness = VersionStrictness.EveryoneNeedSameModVersion) { }
-    }
+    public class NetworkCompatibility : System.Attribute { public NetworkCompatibility(CompatibilityLevel compatibility, VersionStrictness versionStrictness) { } }
 }

@@ -6,7 +6,7 @@ public class AISkillDriver : MonoBehaviour
     public enum TargetType { CurrentEnemy, CurrentLeader }
     public enum MovementType { Stop, ChaseMoveTarget, StrafeMovetarget }
     public enum AimType { None, AtMoveTarget, MoveDirection }
-    public enum ButtonPressType { Hold, Abstain }
+    public enum ButtonPressType { Hold }
     public string customName;
     public SkillSlot skillSlot = SkillSlot.None;
     public RoR2.Skills.SkillDef requiredSkill;
@@ -26,14 +26,8 @@ public class AISkillDriver : MonoBehaviour
 // Runs on the master: picks the first driver whose conditions hold and drives the body's input bank.
 public class BaseAI : MonoBehaviour
 {
-    public class Target { public GameObject gameObject; public CharacterBody characterBody; }
     public bool fullVision;
     public float aimVectorDampTime, aimVectorMaxSpeed;
-    public Target currentEnemy { get; } = new Target();
-    public Target leader { get; } = new Target();
-    public AISkillDriver selectedSkilldriver { get; private set; }
-    public AISkillDriver[] skillDrivers => GetComponents<AISkillDriver>();
-    static void Set(Target t, CharacterBody b) { t.characterBody = b; t.gameObject = b ? b.gameObject : null; }
     static float Fraction(CharacterBody b) => b.healthComponent ? b.healthComponent.combinedHealth / Mathf.Max(1f, b.healthComponent.fullHealth) : 1f;
     void FixedUpdate()
     {
@@ -42,7 +36,7 @@ public class BaseAI : MonoBehaviour
         var bank = body ? body.inputBank : null;
         if (!bank || !body.healthComponent.alive) return;
         var team = TeamComponent.GetObjectTeam(body.gameObject);
-        CharacterBody enemy = null;
+        CharacterBody enemy = null, target = null;
         float best = float.PositiveInfinity;
         foreach (var b in CharacterBody.readOnlyInstancesList)
         {
@@ -50,24 +44,21 @@ public class BaseAI : MonoBehaviour
             float d = (b.corePosition - body.corePosition).sqrMagnitude;
             if (d < best) { best = d; enemy = b; }
         }
-        Set(currentEnemy, enemy);
         var owner = master.minionOwnership ? master.minionOwnership.ownerMaster : null;
-        Set(leader, owner ? owner.GetBody() : null);
-        selectedSkilldriver = null;
-        CharacterBody target = null;
-        foreach (var d in skillDrivers)
+        var leader = owner ? owner.GetBody() : null;
+        AISkillDriver sd = null;
+        foreach (var d in GetComponents<AISkillDriver>())
         {
-            target = d.moveTargetType == AISkillDriver.TargetType.CurrentEnemy ? currentEnemy.characterBody : leader.characterBody;
+            target = d.moveTargetType == AISkillDriver.TargetType.CurrentEnemy ? enemy : leader;
             if (!target) continue;
             float dist = (target.corePosition - body.corePosition).magnitude, user = Fraction(body), other = Fraction(target);
             if (dist < d.minDistance || dist > d.maxDistance || user < d.minUserHealthFraction || user > d.maxUserHealthFraction
                 || other < d.minTargetHealthFraction || other > d.maxTargetHealthFraction) continue;
             var skill = body.skillLocator ? body.skillLocator.GetSkill(d.skillSlot) : null;
             if (d.requireSkillReady && (!skill || !skill.IsReady())) continue;
-            selectedSkilldriver = d;
+            sd = d;
             break;
         }
-        var sd = selectedSkilldriver;
         var move = Vector3.zero;
         if (sd)
         {

@@ -1,6 +1,7 @@
 // Plain stand-in for the host (game/engine/loader/modding library), written for this project.
 using System.Collections.Generic;
 using EntityStates;
+using RoR2.Skills;
 using UnityEngine;
 using UnityEngine.Rendering;
 namespace RoR2;
@@ -18,12 +19,12 @@ public class CharacterBody : MonoBehaviour
         baseArmor, levelArmor, baseDamage = 12f, levelDamage, baseAttackSpeed = 1f, levelAttackSpeed, baseCrit = 1f, levelCrit;
     public int baseJumpCount = 1;
     public float level = 1f, radius = 1f;
-    public float maxHealth, maxShield, regen, moveSpeed, armor, damage, attackSpeed, crit;
+    public float maxHealth, regen, moveSpeed, armor, damage, attackSpeed, crit;
     public int maxJumpCount;
     public CharacterMaster master;
-    readonly Dictionary<BuffDef, int> buffs = new Dictionary<BuffDef, int>();
-    readonly List<(BuffDef def, float left)> timedBuffs = new List<(BuffDef, float)>();
-    static readonly List<CharacterBody> instances = new List<CharacterBody>();
+    readonly Dictionary<BuffDef, int> buffs = new();
+    readonly List<(BuffDef def, float left)> timedBuffs = new();
+    static readonly List<CharacterBody> instances = new();
     public static IReadOnlyList<CharacterBody> readOnlyInstancesList { get { instances.RemoveAll(b => !b); return instances; } }
     public HealthComponent healthComponent => GetComponent<HealthComponent>();
     public TeamComponent teamComponent => GetComponent<TeamComponent>();
@@ -32,11 +33,9 @@ public class CharacterBody : MonoBehaviour
     public SkillLocator skillLocator => GetComponent<SkillLocator>();
     public Inventory inventory => master ? master.inventory : null;
     public bool hasEffectiveAuthority => true;
-    public bool isPlayerControlled => master && master.playerCharacterMasterController;
     public Vector3 footPosition => transform.position;
     public Vector3 corePosition => transform.position + Vector3.up * radius;
     public Vector3 aimOrigin => corePosition;
-    public string GetDisplayName() => Language.GetString(baseNameToken);
     public bool RollCrit() => Random.value * 100f < crit;
     void Awake() { instances.Add(this); RecalculateStats(); }
     void Start() => RecalculateStats();
@@ -66,9 +65,7 @@ public class CharacterBody : MonoBehaviour
     public IEnumerable<BuffDef> Buffs => new List<BuffDef>(buffs.Keys);
     public void AddBuff(BuffDef d)
     {
-        if (!d) return;
-        buffs[d] = d.canStack ? GetBuffCount(d) + 1 : 1;
-        RecalculateStats();
+        if (d) { buffs[d] = d.canStack ? GetBuffCount(d) + 1 : 1; RecalculateStats(); }
     }
     public void RemoveBuff(BuffDef d)
     {
@@ -124,8 +121,7 @@ public class CharacterDeathBehavior : MonoBehaviour
     internal void OnDeath()
     {
         var m = EntityStateMachine.FindByCustomName(gameObject, "Body");
-        var type = deathState.stateType ?? typeof(GenericCharacterDeath);
-        if (m) m.SetInterruptState((EntityState)System.Activator.CreateInstance(type), InterruptPriority.Death);
+        if (m) m.SetInterruptState((EntityState)System.Activator.CreateInstance(deathState.stateType ?? typeof(GenericCharacterDeath)), InterruptPriority.Death);
     }
 }
 public class SfxLocator : MonoBehaviour { public string deathSound, barkSound, landingSound, aliveLoopStart, aliveLoopStop; }
@@ -134,13 +130,7 @@ public class ModelLocator : MonoBehaviour { public Transform modelTransform, mod
 public class ItemDisplayRuleSet : ScriptableObject { }
 public class CharacterModel : MonoBehaviour
 {
-    public struct RendererInfo
-    {
-        public Renderer renderer;
-        public Material defaultMaterial;
-        public ShadowCastingMode defaultShadowCastingMode;
-        public bool ignoreOverlays;
-    }
+    public struct RendererInfo { public Renderer renderer; public Material defaultMaterial; public ShadowCastingMode defaultShadowCastingMode; public bool ignoreOverlays; }
     public RendererInfo[] baseRendererInfos = new RendererInfo[0];
     public ItemDisplayRuleSet itemDisplayRuleSet;
     public CharacterBody body;
@@ -149,11 +139,7 @@ public class ChildLocator : MonoBehaviour
 {
     public struct NameTransformPair { public string name; public Transform transform; }
     public NameTransformPair[] transformPairs = new NameTransformPair[0];
-    public Transform FindChild(string childName)
-    {
-        foreach (var p in transformPairs) if (p.name == childName) return p.transform;
-        return null;
-    }
+    public Transform FindChild(string childName) => System.Array.Find(transformPairs, p => p.name == childName).transform;
 }
 public class SkinDef : ScriptableObject
 {
@@ -164,3 +150,122 @@ public class SkinDef : ScriptableObject
     public UnlockableDef unlockableDef;
 }
 public class ModelSkinController : MonoBehaviour { public SkinDef[] skins = new SkinDef[0]; }
+public enum SkillSlot { None = -1, Primary, Secondary, Utility, Special }
+public class GenericSkill : MonoBehaviour
+{
+    public string skillName;
+    public SkillFamily _skillFamily;
+    public SkillFamily skillFamily => _skillFamily;
+    public SkillDef baseSkill => _skillFamily ? _skillFamily.defaultSkillDef : null;
+    public SkillDef skillDef { get; private set; }
+    public SkillDef.BaseSkillInstanceData skillInstanceData;
+    public int stock, maxStock;
+    public float rechargeStopwatch;
+    EntityStateMachine machine;
+    CharacterBody body;
+    public CharacterBody characterBody => body ? body : body = GetComponent<CharacterBody>();
+    public EntityStateMachine stateMachine => machine || !skillDef ? machine : machine = EntityStateMachine.FindByCustomName(gameObject, skillDef.activationStateMachineName);
+    float finalRechargeInterval => skillDef ? Mathf.Max(0f, skillDef.baseRechargeInterval) : 0f;
+    public float cooldownRemaining => stock >= maxStock ? 0f : Mathf.Max(0f, finalRechargeInterval - rechargeStopwatch);
+    void Awake()
+    {
+        if (!baseSkill) return;
+        skillDef = baseSkill;
+        machine = null;
+        maxStock = skillDef.baseMaxStock;
+        if (skillDef.fullRestockOnAssign) stock = maxStock;
+        rechargeStopwatch = 0f;
+        skillInstanceData = skillDef.OnAssigned(this);
+    }
+    void FixedUpdate()
+    {
+        if (!skillDef) return;
+        skillDef.OnFixedUpdate(this);
+        if (stock >= maxStock) { rechargeStopwatch = 0f; return; }
+        rechargeStopwatch += Time.fixedDeltaTime;
+        if (rechargeStopwatch < finalRechargeInterval) return;
+        rechargeStopwatch -= finalRechargeInterval;
+        stock = System.Math.Min(maxStock, stock + skillDef.rechargeStock);
+    }
+    public bool IsReady() => skillDef && skillDef.IsReady(this);
+    public bool CanExecute() => skillDef && skillDef.CanExecute(this);
+    public bool ExecuteIfReady()
+    {
+        if (!CanExecute()) return false;
+        skillDef.OnExecute(this);
+        return true;
+    }
+    public void DeductStock(int count) => stock = System.Math.Max(0, stock - count);
+    public void AddOneStock() => stock = System.Math.Min(maxStock, stock + 1);
+}
+public class SkillLocator : MonoBehaviour
+{
+    public struct PassiveSkill { public bool enabled; public string skillNameToken, skillDescriptionToken, keywordToken; public Sprite icon; }
+    public GenericSkill primary, secondary, utility, special;
+    public PassiveSkill passiveSkill;
+    public GenericSkill GetSkill(SkillSlot slot) => slot == SkillSlot.Primary ? primary : slot == SkillSlot.Secondary ? secondary : slot == SkillSlot.Utility ? utility : slot == SkillSlot.Special ? special : null;
+}
+public class EntityStateMachine : MonoBehaviour
+{
+    public string customName;
+    public SerializableEntityStateType initialStateType, mainStateType;
+    public EntityState state { get; private set; }
+    EntityState nextState;
+    // Found once, like the game's common components, so a state that exits while the body is destroyed still reaches them.
+    readonly Dictionary<System.Type, Component> common = new();
+    internal T Common<T>() where T : Component
+    {
+        if (common.TryGetValue(typeof(T), out var found)) return (T)found;
+        var component = GetComponent<T>();
+        if (component) common[typeof(T)] = component;
+        return component;
+    }
+    void Awake()
+    {
+        Common<CharacterBody>(); Common<HealthComponent>(); Common<ModelLocator>(); Common<InputBankTest>();
+        Common<CharacterMotor>(); Common<CharacterDirection>(); Common<CameraTargetParams>(); Common<SkillLocator>();
+    }
+    public static EntityStateMachine FindByCustomName(GameObject gameObject, string customName)
+        => System.Array.Find(gameObject.GetComponents<EntityStateMachine>(), m => m.customName == customName);
+    void Start()
+    {
+        if (state == null && nextState == null) SetState(EntityStateCatalog.InstantiateState(initialStateType.stateType != null ? initialStateType : mainStateType));
+    }
+    void FixedUpdate()
+    {
+        if (nextState != null) SetState(nextState);
+        state?.FixedUpdate();
+    }
+    void Update() => state?.Update();
+    void OnDestroy()
+    {
+        var last = state;
+        state = null;
+        last?.OnExit();
+    }
+    // outer is set before OnEnter, so a state may use the body's components before base.OnEnter.
+    public void SetState(EntityState newState)
+    {
+        var old = state;
+        nextState = state = null;
+        old?.OnExit();
+        newState.outer = this;
+        state = newState;
+        newState.OnEnter();
+    }
+    public void SetNextState(EntityState newState) => nextState = newState;
+    public void SetNextStateToMain() => SetNextState(EntityStateCatalog.InstantiateState(mainStateType));
+    public bool HasPendingState() => nextState != null;
+    public bool CanInterruptState(InterruptPriority priority) => (nextState ?? state) == null || (nextState ?? state).GetMinimumInterruptPriority() <= priority;
+    public bool SetInterruptState(EntityState newState, InterruptPriority priority)
+    {
+        if (!CanInterruptState(priority)) return false;
+        SetNextState(newState);
+        return true;
+    }
+    public bool IsInMainState() => state != null && state.GetType() == (mainStateType.stateType ?? typeof(Idle));
+}
+public static class EntityStateCatalog
+{
+    public static EntityState InstantiateState(SerializableEntityStateType type) => (EntityState)System.Activator.CreateInstance(type.stateType ?? typeof(Idle));
+}

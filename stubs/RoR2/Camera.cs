@@ -3,113 +3,84 @@ using System;
 using System.Collections.Generic;
 using RoR2.UI;
 using UnityEngine;
-namespace RoR2
+namespace RoR2;
+public struct CameraState { public Vector3 position; public Quaternion rotation; public float fov; }
+public interface ICameraStateProvider
 {
-    public struct CameraState
+    void GetCameraState(CameraRigController cameraRigController, ref CameraState cameraState);
+    bool IsUserLookAllowed(CameraRigController cameraRigController);
+    bool IsUserControlAllowed(CameraRigController cameraRigController);
+    bool IsHudAllowed(CameraRigController cameraRigController);
+}
+// No renderer: the rig only computes where the camera would be, each Update.
+public class CameraRigController : MonoBehaviour
+{
+    public const float baseFov = 60f;
+    static readonly List<CameraRigController> instances = new();
+    public static IReadOnlyList<CameraRigController> readOnlyInstancesList => instances;
+    public CharacterBody targetBody;
+    public LocalUser localUserViewer;
+    public HUD hud;
+    public CameraState currentCameraState;
+    public ICameraStateProvider overrideCam { get; private set; }
+    void Awake() => instances.Add(this);
+    void OnDestroy() => instances.Remove(this);
+    public void SetOverrideCam(ICameraStateProvider provider, float lerpDuration = 1f) => overrideCam = provider;
+    public bool IsOverrideCam(ICameraStateProvider provider) => overrideCam == provider;
+    void Update()
     {
-        public Vector3 position;
-        public Quaternion rotation;
-        public float fov;
-    }
-    public interface ICameraStateProvider
-    {
-        void GetCameraState(CameraRigController cameraRigController, ref CameraState cameraState);
-        bool IsUserLookAllowed(CameraRigController cameraRigController);
-        bool IsUserControlAllowed(CameraRigController cameraRigController);
-        bool IsHudAllowed(CameraRigController cameraRigController);
-    }
-    // No renderer: the rig only computes where the camera would be, each Update.
-    public class CameraRigController : MonoBehaviour
-    {
-        public const float baseFov = 60f;
-        static readonly List<CameraRigController> instances = new List<CameraRigController>();
-        public static IReadOnlyList<CameraRigController> readOnlyInstancesList => instances;
-        public CharacterBody targetBody;
-        public LocalUser localUserViewer;
-        public HUD hud;
-        public CameraState currentCameraState;
-        public ICameraStateProvider overrideCam { get; private set; }
-        void Awake() => instances.Add(this);
-        void OnDestroy() => instances.Remove(this);
-        public void SetOverrideCam(ICameraStateProvider provider, float lerpDuration = 1f) => overrideCam = provider;
-        public bool IsOverrideCam(ICameraStateProvider provider) => overrideCam == provider;
-        void Update()
+        if (overrideCam is UnityEngine.Object owner && !owner) overrideCam = null;
+        var body = localUserViewer?.cachedBody;
+        if (body) targetBody = body;
+        if (overrideCam != null) overrideCam.GetCameraState(this, ref currentCameraState);
+        else if (targetBody)
         {
-            if (overrideCam is UnityEngine.Object owner && !owner) overrideCam = null;
-            if (localUserViewer != null)
-            {
-                var body = localUserViewer.cachedBody;
-                if (body) targetBody = body;
-            }
-            if (overrideCam != null) overrideCam.GetCameraState(this, ref currentCameraState);
-            else FollowBody();
-            if (hud && hud.mainContainer) hud.mainContainer.SetActive(overrideCam == null || overrideCam.IsHudAllowed(this));
-        }
-        // Behind and above the body, looking where it aims.
-        void FollowBody()
-        {
-            var body = targetBody;
-            if (!body) return;
-            var bank = body.GetComponent<InputBankTest>();
-            var aim = bank ? bank.aimDirection : body.transform.forward;
-            var camParams = body.GetComponent<CameraTargetParams>();
+            // Behind and above the body, looking where it aims.
+            var bank = targetBody.GetComponent<InputBankTest>();
+            var aim = bank ? bank.aimDirection : targetBody.transform.forward;
+            var camParams = targetBody.GetComponent<CameraTargetParams>();
             currentCameraState.rotation = Quaternion.LookRotation(aim);
-            currentCameraState.position = body.transform.position + Vector3.up * 1.75f - aim.normalized * 12f;
+            currentCameraState.position = targetBody.transform.position + Vector3.up * 1.75f - aim.normalized * 12f;
             currentCameraState.fov = camParams && camParams.fovOverride > 0f ? camParams.fovOverride : baseFov;
         }
-    }
-    public class LocalUser
-    {
-        CharacterBody body;
-        public UserProfile userProfile = new UserProfile();
-        public CharacterMaster cachedMaster;
-        public CameraRigController cameraRigController;
-        public CharacterBody cachedBody { get => body ? body : cachedMaster ? cachedMaster.GetBody() : null; set => body = value; }
-    }
-    // The host's one local player is always signed in.
-    public static class LocalUserManager
-    {
-        static readonly List<LocalUser> users = new List<LocalUser> { new LocalUser() };
-        public static IReadOnlyList<LocalUser> readOnlyLocalUsersList => users;
-        public static LocalUser GetFirstLocalUser() => users[0];
-    }
-    public class UserProfile
-    {
-        public static event Action<UserProfile, UnlockableDef> onUnlockableGranted;
-        public List<string> achievementsList = new List<string>();
-        public List<UnlockableDef> unlockables = new List<UnlockableDef>();
-        public bool HasAchievement(string achievementName) => achievementsList.Contains(achievementName);
-        public bool HasUnlockable(UnlockableDef unlockableDef) => unlockableDef && unlockables.Contains(unlockableDef);
-        public void AddAchievement(string achievementName)
-        {
-            if (!HasAchievement(achievementName)) achievementsList.Add(achievementName);
-        }
-        public void GrantUnlockable(UnlockableDef unlockableDef)
-        {
-            if (!unlockableDef || HasUnlockable(unlockableDef)) return;
-            unlockables.Add(unlockableDef);
-            onUnlockableGranted?.Invoke(this, unlockableDef);
-        }
-    }
-    public static class Language
-    {
-        static readonly Dictionary<string, string> strings = new Dictionary<string, string>
-        {
-            ["COMMANDO_BODY_NAME"] = "Commando",
-            ["BEETLE_BODY_NAME"] = "Beetle",
-        };
-        public static string GetString(string token) => token != null && strings.TryGetValue(token, out var text) ? text : token;
-        public static void SetString(string token, string text) => strings[token] = text;
+        if (hud && hud.mainContainer) hud.mainContainer.SetActive(overrideCam == null || overrideCam.IsHudAllowed(this));
     }
 }
-namespace RoR2.UI
+public class LocalUser
 {
-    public class HUD : MonoBehaviour
+    CharacterBody body;
+    public UserProfile userProfile = new();
+    public CharacterMaster cachedMaster;
+    public CameraRigController cameraRigController;
+    public CharacterBody cachedBody { get => body ? body : cachedMaster ? cachedMaster.GetBody() : null; set => body = value; }
+}
+// The host's one local player is always signed in.
+public static class LocalUserManager
+{
+    static readonly LocalUser user = new();
+    public static LocalUser GetFirstLocalUser() => user;
+}
+public class UserProfile
+{
+    public static event Action<UserProfile, UnlockableDef> onUnlockableGranted;
+    public List<string> achievementsList = new();
+    public List<UnlockableDef> unlockables = new();
+    public bool HasAchievement(string achievementName) => achievementsList.Contains(achievementName);
+    public bool HasUnlockable(UnlockableDef unlockableDef) => unlockableDef && unlockables.Contains(unlockableDef);
+    public void AddAchievement(string achievementName)
     {
-        public GameObject mainContainer;
+        if (!HasAchievement(achievementName)) achievementsList.Add(achievementName);
+    }
+    public void GrantUnlockable(UnlockableDef unlockableDef)
+    {
+        if (!unlockableDef || HasUnlockable(unlockableDef)) return;
+        unlockables.Add(unlockableDef);
+        onUnlockableGranted?.Invoke(this, unlockableDef);
     }
 }
-namespace RoR2.UI.LogBook
+public static class Language
 {
-    public class LogBookController : MonoBehaviour { }
+    static readonly Dictionary<string, string> strings = new Dictionary<string, string> { ["COMMANDO_BODY_NAME"] = "Commando", ["BEETLE_BODY_NAME"] = "Beetle" };
+    public static string GetString(string token) => token != null && strings.TryGetValue(token, out var text) ? text : token;
+    public static void SetString(string token, string text) => strings[token] = text;
 }

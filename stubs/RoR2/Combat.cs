@@ -29,15 +29,14 @@ public static class FriendlyFireManager
 public interface IOnIncomingDamageServerReceiver { void OnIncomingDamageServer(DamageInfo damageInfo); }
 public struct ProcChainMask { }
 public enum DamageColorIndex { Default }
-public enum DamageSource { NoneSpecified, Primary, Secondary, Utility, Special }
+// The stand-in keeps no damage source: nothing reads it.
 public struct DamageTypeCombo
 {
-    public DamageSource damageSource;
     internal ulong modded; // R2API DamageAPI bits, carried from the attack to its DamageInfo
-    public static DamageTypeCombo GenericPrimary => new DamageTypeCombo { damageSource = DamageSource.Primary };
-    public static DamageTypeCombo GenericSecondary => new DamageTypeCombo { damageSource = DamageSource.Secondary };
-    public static DamageTypeCombo GenericUtility => new DamageTypeCombo { damageSource = DamageSource.Utility };
-    public static DamageTypeCombo GenericSpecial => new DamageTypeCombo { damageSource = DamageSource.Special };
+    public static DamageTypeCombo GenericPrimary => default;
+    public static DamageTypeCombo GenericSecondary => default;
+    public static DamageTypeCombo GenericUtility => default;
+    public static DamageTypeCombo GenericSpecial => default;
 }
 public class DamageInfo
 {
@@ -52,14 +51,13 @@ public class DamageReport
 {
     public DamageInfo damageInfo;
     public GameObject attacker;
-    public CharacterBody attackerBody, victimBody;
+    public CharacterBody victimBody;
     public HealthComponent victim;
     public float damageDealt;
     public DamageReport(DamageInfo damageInfo, HealthComponent victim, float damageDealt)
     {
         this.damageInfo = damageInfo; this.victim = victim; this.damageDealt = damageDealt;
         attacker = damageInfo.attacker;
-        attackerBody = attacker ? attacker.GetComponent<CharacterBody>() : null;
         victimBody = victim.body;
     }
 }
@@ -71,12 +69,10 @@ public static class GlobalEventManager
 public class HealthComponent : MonoBehaviour
 {
     public float health, shield;
-    public bool godMode;
     internal bool filled, dead;
     public CharacterBody body => GetComponent<CharacterBody>();
     public bool alive => !dead && (health > 0f || !filled);
     public float fullHealth => body ? body.maxHealth : health;
-    public float fullShield => body ? body.maxShield : 0f;
     public float combinedHealth => health + shield;
     public float Networkshield { get => shield; set => shield = value; }
     // invincibility, then the victim's receivers, then crit, armor, shield and health
@@ -88,7 +84,7 @@ public class HealthComponent : MonoBehaviour
             if (c is IOnIncomingDamageServerReceiver r && !di.rejected) r.OnIncomingDamageServer(di);
         if (di.rejected) return;
         float armor = b ? b.armor : 0f;
-        float d = godMode ? 0f : di.damage * (di.crit ? 2f : 1f) * (armor >= 0f ? 100f / (100f + armor) : 2f - 100f / (100f - armor));
+        float d = di.damage * (di.crit ? 2f : 1f) * (armor >= 0f ? 100f / (100f + armor) : 2f - 100f / (100f - armor));
         float s = Mathf.Min(shield, d);
         shield -= s;
         health = Mathf.Max(0f, health - (d - s));
@@ -120,11 +116,10 @@ public class HealthComponent : MonoBehaviour
         if (b && b.master && b.master.destroyOnBodyDeath) Destroy(b.master.gameObject);
     }
 }
-public enum AttackerFiltering { Default, AlwaysHit, NeverHitSelf, AlwaysHitSelf }
+public enum AttackerFiltering { Default, NeverHitSelf }
 public class BlastAttack
 {
     public enum FalloffModel { None, Linear }
-    public struct Result { public int hitCount; }
     public GameObject attacker, inflictor;
     public TeamIndex teamIndex;
     public float baseDamage, baseForce, radius, procCoefficient = 1f;
@@ -134,7 +129,7 @@ public class BlastAttack
     public DamageColorIndex damageColorIndex;
     public AttackerFiltering attackerFiltering;
     public FalloffModel falloffModel = FalloffModel.Linear;
-    public Result Fire()
+    public void Fire()
     {
         var hit = new HashSet<HealthComponent>();
         foreach (var c in Physics.OverlapSphere(position, radius, LayerIndex.entityPrecise.mask, QueryTriggerInteraction.Collide))
@@ -142,15 +137,13 @@ public class BlastAttack
             var hb = c.GetComponent<HurtBox>();
             var hc = hb ? hb.healthComponent : null;
             if (!hc || !hc.alive || hit.Contains(hc)) continue;
-            bool self = attacker && hc.gameObject == attacker;
-            if (self ? attackerFiltering != AttackerFiltering.AlwaysHitSelf : !FriendlyFireManager.ShouldDirectHitProceed(hc, teamIndex)) continue;
+            if (attacker && hc.gameObject == attacker || !FriendlyFireManager.ShouldDirectHitProceed(hc, teamIndex)) continue;
             hit.Add(hc);
             var p = c.ClosestPoint(position);
             float f = falloffModel == FalloffModel.Linear ? Mathf.Clamp01(1f - (p - position).magnitude / radius) : 1f;
             hc.TakeDamage(new DamageInfo { attacker = attacker, inflictor = inflictor, damage = baseDamage * f, crit = crit, position = p,
                 force = (p - position).normalized * baseForce * f + bonusForce, procCoefficient = procCoefficient, damageType = damageType, damageColorIndex = damageColorIndex });
         }
-        return new Result { hitCount = hit.Count };
     }
 }
 // hits other teams' hurtboxes inside the group's boxes (a box is its transform: position, rotation, lossyScale), each victim once
@@ -165,7 +158,7 @@ public class OverlapAttack
     public DamageTypeCombo damageType;
     public DamageColorIndex damageColorIndex;
     public NetworkSoundEventIndex impactSound = NetworkSoundEventIndex.Invalid;
-    readonly HashSet<HealthComponent> ignored = new HashSet<HealthComponent>();
+    readonly HashSet<HealthComponent> ignored = new();
     public bool Fire(List<HurtBox> hitResults = null)
     {
         bool any = false;
@@ -194,11 +187,7 @@ public class OverlapAttack
     }
 }
 public class HitBox : MonoBehaviour { }
-public class HitBoxGroup : MonoBehaviour
-{
-    public string groupName;
-    public HitBox[] hitBoxes = new HitBox[0];
-}
+public class HitBoxGroup : MonoBehaviour { public string groupName; public HitBox[] hitBoxes = new HitBox[0]; }
 public class HurtBox : MonoBehaviour
 {
     public HealthComponent healthComponent;
@@ -211,11 +200,7 @@ public class HurtBox : MonoBehaviour
         for (var t = transform; t && !healthComponent; t = t.parent) healthComponent = t.GetComponent<HealthComponent>();
     }
 }
-public class HurtBoxGroup : MonoBehaviour
-{
-    public HurtBox[] hurtBoxes = new HurtBox[0];
-    public HurtBox mainHurtBox;
-}
+public class HurtBoxGroup : MonoBehaviour { public HurtBox[] hurtBoxes = new HurtBox[0]; public HurtBox mainHurtBox; }
 // a hurtbox as its entity's networked root plus its index among the root's hurtboxes
 public struct HurtBoxReference
 {
@@ -231,11 +216,7 @@ public struct HurtBoxReference
 }
 public static class NetworkExtensions
 {
-    public static void Write(this UnityEngine.Networking.NetworkWriter w, HurtBoxReference r)
-    {
-        w.Write(r.rootObject);
-        w.WritePackedUInt32(r.hurtBoxIndexPlusOne);
-    }
+    public static void Write(this UnityEngine.Networking.NetworkWriter w, HurtBoxReference r) { w.Write(r.rootObject); w.WritePackedUInt32(r.hurtBoxIndexPlusOne); }
     public static HurtBoxReference ReadHurtBoxReference(this UnityEngine.Networking.NetworkReader r) =>
         new HurtBoxReference { rootObject = r.ReadGameObject(), hurtBoxIndexPlusOne = (byte)r.ReadPackedUInt32() };
 }

@@ -9,14 +9,12 @@ public class CharacterMaster : MonoBehaviour
     public TeamIndex teamIndex = TeamIndex.Monster;
     public MasterCatalog.MasterIndex masterIndex;
     GameObject bodyObject;
-    static readonly List<CharacterMaster> instances = new List<CharacterMaster>();
+    static readonly List<CharacterMaster> instances = new();
     public static IReadOnlyList<CharacterMaster> readOnlyInstancesList { get { instances.RemoveAll(m => !m); return instances; } }
     public MinionOwnership minionOwnership => GetComponent<MinionOwnership>();
     public Inventory inventory => GetComponent<Inventory>();
-    public PlayerCharacterMasterController playerCharacterMasterController => GetComponent<PlayerCharacterMasterController>();
     void Awake() => instances.Add(this);
     void OnDestroy() => instances.Remove(this);
-    public GameObject GetBodyObject() => bodyObject;
     public CharacterBody GetBody() => bodyObject ? bodyObject.GetComponent<CharacterBody>() : null;
     public CharacterBody SpawnBody(Vector3 position, Quaternion rotation)
     {
@@ -59,7 +57,7 @@ public class MasterSummon
     }
 }
 public enum ItemIndex { None = -1 }
-public enum ItemTag { Damage, Healing, Utility, CannotSteal }
+public enum ItemTag { CannotSteal }
 public class ItemDef : ScriptableObject
 {
     public ItemTag[] tags = new ItemTag[0];
@@ -71,8 +69,7 @@ public static class ItemCatalog
     static int count;
     public static readonly ItemDef[] allItemDefs =
     {
-        Make("ExtraLife", ItemTag.Healing), Make("ExtraLifeVoid", ItemTag.Healing), Make("Syringe", ItemTag.Damage),
-        Make("Hoof", ItemTag.Utility), Make("CaptainDefenseMatrix", ItemTag.Utility, ItemTag.CannotSteal),
+        Make("ExtraLife"), Make("ExtraLifeVoid"), Make("Syringe"), Make("Hoof"), Make("CaptainDefenseMatrix", ItemTag.CannotSteal),
     };
     static ItemDef Make(string name, params ItemTag[] tags)
     {
@@ -81,11 +78,7 @@ public static class ItemCatalog
         return d;
     }
     public static ItemDef GetItemDef(ItemIndex i) => i >= 0 && (int)i < allItemDefs.Length ? allItemDefs[(int)i] : null;
-    public static ItemIndex FindItemIndex(string name)
-    {
-        foreach (var d in allItemDefs) if (d.name == name) return d.itemIndex;
-        return ItemIndex.None;
-    }
+    public static ItemIndex FindItemIndex(string name) => System.Array.Find(allItemDefs, d => d.name == name)?.itemIndex ?? ItemIndex.None;
 }
 public static partial class RoR2Content
 {
@@ -103,8 +96,8 @@ public static class DLC1Content
 }
 public class Inventory : MonoBehaviour
 {
-    public List<ItemIndex> itemAcquisitionOrder { get; } = new List<ItemIndex>();
-    readonly Dictionary<ItemIndex, int> stacks = new Dictionary<ItemIndex, int>();
+    public List<ItemIndex> itemAcquisitionOrder { get; } = new();
+    readonly Dictionary<ItemIndex, int> stacks = new();
     public int GetItemCount(ItemIndex i) => stacks.TryGetValue(i, out var n) ? n : 0;
     public void GiveItem(ItemIndex i, int count = 1)
     {

@@ -1,5 +1,6 @@
 // Plain stand-in for the host (game/engine/loader/modding library), written for this project.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 namespace RoR2;
 public static class Util
@@ -26,15 +27,11 @@ public class SphereSearch
     public float radius;
     public int mask;
     public QueryTriggerInteraction queryTriggerInteraction;
-    readonly List<HurtBox> candidates = new List<HurtBox>();
+    readonly List<HurtBox> candidates = new();
     public SphereSearch RefreshCandidates()
     {
         candidates.Clear();
-        foreach (var c in Physics.OverlapSphere(origin, radius, mask, queryTriggerInteraction))
-        {
-            var h = c.GetComponent<HurtBox>();
-            if (h) candidates.Add(h);
-        }
+        candidates.AddRange(Physics.OverlapSphere(origin, radius, mask, queryTriggerInteraction).Select(c => c.GetComponent<HurtBox>()).Where(h => h));
         return this;
     }
     public SphereSearch FilterCandidatesByHurtBoxTeam(TeamMask teams)
@@ -67,20 +64,11 @@ public class ShakeEmitter : MonoBehaviour
     public float duration, radius;
     public Wave wave;
 }
-public enum BuffIndex { None = -1 }
 public class BuffDef : ScriptableObject
 {
     public Color buffColor = Color.white;
     public bool canStack, isDebuff;
     public Sprite iconSprite;
-    public BuffIndex buffIndex = BuffIndex.None;
-}
-public static class BuffCatalog
-{
-    public static void SetBuffDefs(BuffDef[] defs)
-    {
-        for (int i = 0; i < defs.Length; i++) defs[i].buffIndex = (BuffIndex)i;
-    }
 }
 public static partial class RoR2Content
 {
@@ -120,12 +108,7 @@ public class EffectComponent : MonoBehaviour
 public class EffectDef
 {
     public GameObject prefab;
-    public EffectDef(GameObject prefab) { this.prefab = prefab; }
-}
-public static class EffectCatalog
-{
-    public static EffectDef[] entries { get; private set; } = new EffectDef[0];
-    public static void SetEntries(EffectDef[] defs) => entries = defs;
+    public EffectDef(GameObject prefab) => this.prefab = prefab;
 }
 public class EffectData
 {
@@ -136,14 +119,13 @@ public class EffectData
 }
 public static class EffectManager
 {
-    public static readonly List<string> spawned = new List<string>();
+    public static readonly List<string> spawned = new();
     public static void SpawnEffect(GameObject prefab, EffectData data, bool transmit)
     {
         if (!prefab) return;
         spawned.Add(prefab.name);
         var go = Object.Instantiate(prefab, data.origin, data.rotation);
-        var ec = go.GetComponent<EffectComponent>();
-        if (!ec) ec = go.AddComponent<EffectComponent>();
+        var ec = go.GetComponent<EffectComponent>() ?? go.AddComponent<EffectComponent>();
         if (ec.applyScale) go.transform.localScale = Vector3.one * data.scale;
         if (ec.parentToReferencedTransform && data.rootObject) go.transform.SetParent(data.rootObject.transform, true);
         Util.PlaySound(ec.soundName, go);
@@ -153,4 +135,67 @@ public static class EffectManager
         var def = NetworkSoundEventCatalog.GetNetworkSoundEventDef(index);
         if (def) Util.PlaySound(def.eventName, null);
     }
+}
+public enum BodyIndex { None = -1 }
+public static class BodyCatalog
+{
+    static List<GameObject> bodies = new();
+    internal static void Set(List<GameObject> list)
+    {
+        bodies = list;
+        for (int i = 0; i < list.Count; i++) list[i].GetComponent<CharacterBody>().bodyIndex = (BodyIndex)i;
+    }
+    public static BodyIndex FindBodyIndex(string bodyName) => (BodyIndex)bodies.FindIndex(b => b.name == bodyName);
+    public static GameObject GetBodyPrefab(BodyIndex index) => (int)index >= 0 && (int)index < bodies.Count ? bodies[(int)index] : null;
+    public static GameObject FindBodyPrefab(string bodyName) => GetBodyPrefab(FindBodyIndex(bodyName));
+    public static string GetBodyName(BodyIndex index) => GetBodyPrefab(index)?.name;
+}
+public static class MasterCatalog
+{
+    public struct MasterIndex
+    {
+        public static readonly MasterIndex none = new(-1);
+        public int i;
+        public MasterIndex(int i) => this.i = i;
+        public static bool operator ==(MasterIndex a, MasterIndex b) => a.i == b.i;
+        public static bool operator !=(MasterIndex a, MasterIndex b) => a.i != b.i;
+        public override bool Equals(object o) => o is MasterIndex m && m.i == i;
+        public override int GetHashCode() => i;
+    }
+    static List<GameObject> masters = new();
+    internal static void Set(List<GameObject> list)
+    {
+        masters = list;
+        for (int i = 0; i < list.Count; i++) list[i].GetComponent<CharacterMaster>().masterIndex = new(i);
+    }
+    public static MasterIndex FindMasterIndex(string masterName) => new MasterIndex(masters.FindIndex(m => m.name == masterName));
+    public static MasterIndex FindMasterIndex(GameObject masterObject)
+        => masters.IndexOf(masterObject) is int i && i >= 0 ? new MasterIndex(i) : masterObject ? FindMasterIndex(masterObject.name) : MasterIndex.none;
+    public static GameObject GetMasterPrefab(MasterIndex index) => index.i >= 0 && index.i < masters.Count ? masters[index.i] : null;
+    public static GameObject FindMasterPrefab(string masterName) => GetMasterPrefab(FindMasterIndex(masterName));
+}
+public class SurvivorDef : ScriptableObject
+{
+    public string cachedName, displayNameToken, descriptionToken, outroFlavorToken, mainEndingEscapeFailureFlavorToken;
+    public GameObject bodyPrefab, displayPrefab;
+    public Color primaryColor;
+    public float desiredSortPosition;
+    public UnlockableDef unlockableDef;
+}
+public static class SurvivorCatalog
+{
+    static List<SurvivorDef> survivors = new();
+    public static IEnumerable<SurvivorDef> orderedSurvivorDefs => survivors;
+    internal static void Set(List<SurvivorDef> list) => survivors = list.OrderBy(s => s.desiredSortPosition).ToList();
+}
+public class UnlockableDef : ScriptableObject
+{
+    public string cachedName, nameToken;
+    public Sprite achievementIcon;
+}
+public static class UnlockableCatalog
+{
+    static List<UnlockableDef> unlockables = new();
+    internal static void Set(List<UnlockableDef> list) => unlockables = list;
+    public static UnlockableDef GetUnlockableDef(string name) => unlockables.Find(u => u.cachedName == name);
 }

@@ -8,25 +8,11 @@ public class InputBankTest : MonoBehaviour
     {
         public bool down, wasDown;
         public bool justPressed => down && !wasDown;
-        public bool justReleased => !down && wasDown;
-        public void PushState(bool newState)
-        {
-            wasDown = down;
-            down = newState;
-        }
+        public void PushState(bool newState) => (wasDown, down) = (down, newState);
     }
-    public Vector3 moveVector;
-    public Vector3 aimDirection = new Vector3(0f, 0f, 1f);
+    public Vector3 moveVector, aimDirection = new(0f, 0f, 1f);
     public ButtonState skill1, skill2, skill3, skill4, jump;
-    public Vector3 aimOrigin
-    {
-        get
-        {
-            var body = GetComponent<CharacterBody>();
-            return body ? body.aimOrigin : transform.position;
-        }
-    }
-    public ButtonState Button(SkillSlot slot) => slot == SkillSlot.Primary ? skill1 : slot == SkillSlot.Secondary ? skill2 : slot == SkillSlot.Utility ? skill3 : slot == SkillSlot.Special ? skill4 : default;
+    public Vector3 aimOrigin => GetComponent<CharacterBody>() is var body && body ? body.aimOrigin : transform.position;
     // After every step's FixedUpdates a held button is no longer just pressed, whoever pushed it (the host, or an AI each step).
     void Update()
     {
@@ -36,8 +22,7 @@ public class InputBankTest : MonoBehaviour
 public class CharacterMotor : MonoBehaviour
 {
     public const float gravity = -30f;
-    public Vector3 velocity;
-    public Vector3 moveDirection;
+    public Vector3 velocity, moveDirection;
     public bool disableAirControlUntilCollision;
     public KinematicCharacterMotor Motor;
     public bool isGrounded { get; private set; }
@@ -53,26 +38,20 @@ public class CharacterMotor : MonoBehaviour
         var body = GetComponent<CharacterBody>();
         if (!disableAirControlUntilCollision || isGrounded)
         {
-            float speed = body ? body.moveSpeed : 7f;
-            float acceleration = body && body.baseAcceleration > 0f ? body.baseAcceleration : 80f;
+            float speed = body ? body.moveSpeed : 7f, step = (body && body.baseAcceleration > 0f ? body.baseAcceleration : 80f) * dt;
             var target = moveDirection * speed;
-            var horizontal = new Vector3(velocity.x, 0f, velocity.z);
-            var change = new Vector3(target.x, 0f, target.z) - horizontal;
-            float step = acceleration * dt;
-            horizontal = change.magnitude <= step ? new Vector3(target.x, 0f, target.z) : horizontal + change.normalized * step;
-            velocity.x = horizontal.x;
-            velocity.z = horizontal.z;
+            Vector3 horizontal = new(velocity.x, 0f, velocity.z), wanted = new(target.x, 0f, target.z), change = wanted - horizontal;
+            horizontal = change.magnitude <= step ? wanted : horizontal + change.normalized * step;
+            (velocity.x, velocity.z) = (horizontal.x, horizontal.z);
         }
         if (!isGrounded || velocity.y > 0f) velocity.y += gravity * dt;
         var position = transform.position + velocity * dt;
-        if (position.y <= 0f)
+        if (isGrounded = position.y <= 0f)
         {
             position.y = 0f;
             if (velocity.y < 0f) velocity.y = 0f;
-            isGrounded = true;
             disableAirControlUntilCollision = false;
         }
-        else isGrounded = false;
         transform.position = position;
     }
 }
@@ -80,7 +59,7 @@ public class CharacterDirection : MonoBehaviour
 {
     public Vector3 moveVector;
     public Transform targetTransform;
-    Vector3 facing = new Vector3(0f, 0f, 1f);
+    Vector3 facing = new(0f, 0f, 1f);
     public Vector3 forward
     {
         get => facing;
@@ -94,12 +73,6 @@ public class CharacterDirection : MonoBehaviour
             target.rotation = Quaternion.LookRotation(facing);
         }
     }
-    void FixedUpdate()
-    {
-        if (moveVector != Vector3.zero) forward = moveVector;
-    }
+    void FixedUpdate() { if (moveVector != Vector3.zero) forward = moveVector; }
 }
-public class CameraTargetParams : MonoBehaviour
-{
-    public float fovOverride = -1f;
-}
+public class CameraTargetParams : MonoBehaviour { public float fovOverride = -1f; }

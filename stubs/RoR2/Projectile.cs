@@ -20,9 +20,8 @@ public class ProjectileGhostController : MonoBehaviour
     public Transform authorityTransform;
     void Update()
     {
-        if (!authorityTransform) { Destroy(gameObject); return; }
-        transform.position = authorityTransform.position;
-        transform.rotation = authorityTransform.rotation;
+        if (!authorityTransform) Destroy(gameObject);
+        else (transform.position, transform.rotation) = (authorityTransform.position, authorityTransform.rotation);
     }
 }
 public class ProjectileDamage : MonoBehaviour
@@ -46,7 +45,7 @@ public class ProjectileSimple : MonoBehaviour
 // Explodes on an enemy hurtbox, on the world (ground or a world-layer collider) or at its lifetime.
 public class ProjectileImpactExplosion : MonoBehaviour
 {
-    public float blastRadius, blastDamageCoefficient = 1f, blastProcCoefficient = 1f, lifetime = 5f;
+    public float blastRadius, blastDamageCoefficient = 1f, lifetime = 5f;
     public bool destroyOnEnemy = true, destroyOnWorld, timerAfterImpact;
     public GameObject impactEffect;
     float age;
@@ -78,7 +77,7 @@ public class ProjectileImpactExplosion : MonoBehaviour
         {
             attacker = pc ? pc.owner : null, inflictor = gameObject, teamIndex = pc ? pc.teamIndex : TeamIndex.None, position = pos, radius = blastRadius,
             baseDamage = (pd ? pd.damage : 0f) * blastDamageCoefficient, baseForce = pd ? pd.force : 0f, crit = pd && pd.crit,
-            procCoefficient = (pc ? pc.procCoefficient : 1f) * blastProcCoefficient, damageType = pd ? pd.damageType : default,
+            procCoefficient = pc ? pc.procCoefficient : 1f, damageType = pd ? pd.damageType : default,
             falloffModel = BlastAttack.FalloffModel.None, attackerFiltering = AttackerFiltering.NeverHitSelf
         }.Fire();
         if (impactEffect) EffectManager.SpawnEffect(impactEffect, new EffectData { origin = pos, scale = blastRadius }, true);
@@ -96,18 +95,14 @@ public class FireProjectileInfo
 }
 public class ProjectileManager
 {
-    public static ProjectileManager instance = new ProjectileManager();
+    public static ProjectileManager instance = new();
     public void FireProjectile(FireProjectileInfo info)
     {
         var go = Object.Instantiate(info.projectilePrefab, info.position, info.rotation);
         var pc = go.GetComponent<ProjectileController>();
         if (pc) pc.owner = info.owner;
         var pd = go.GetComponent<ProjectileDamage>();
-        if (pd)
-        {
-            pd.damage = info.damage; pd.force = info.force; pd.crit = info.crit;
-            if (info.damageTypeOverride.HasValue) pd.damageType = info.damageTypeOverride.Value;
-        }
+        if (pd) (pd.damage, pd.force, pd.crit, pd.damageType) = (info.damage, info.force, info.crit, info.damageTypeOverride ?? pd.damageType);
         var ps = go.GetComponent<ProjectileSimple>();
         if (ps && info.speedOverride >= 0f) ps.desiredForwardSpeed = info.speedOverride;
     }

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using EntityStates;
 using RoR2.CharacterAI;
 using RoR2.ContentManagement;
@@ -16,7 +15,7 @@ public static class LegacyResourcesAPI
 {
     const string Bodies = "Prefabs/CharacterBodies/", Masters = "Prefabs/CharacterMasters/", Grenade = "Prefabs/Projectiles/CommandoGrenadeProjectile";
     static readonly string[] effects = { "Prefabs/Effects/OmniEffect/OmniExplosionVFX", "Prefabs/Effects/ImpactEffects/HitsparkCommando", "Prefabs/Effects/CommandoSwingEffect" };
-    static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+    static readonly Dictionary<string, Object> cache = new();
     public static T Load<T>(string path) where T : Object
     {
         if (!cache.TryGetValue(path, out var asset) || !asset) cache[path] = asset = Build(path);
@@ -36,11 +35,9 @@ public static class LegacyResourcesAPI
             case Grenade: return GrenadePrefab(name);
         }
         if (path.StartsWith("Prefabs/Effects/")) return Prefab(name, typeof(EffectComponent));
-        if (path.StartsWith("BuffDefs/")) return typeof(RoR2Content.Buffs).GetField(name, BindingFlags.Public | BindingFlags.Static)?.GetValue(null) as BuffDef;
+        if (path.StartsWith("BuffDefs/")) return typeof(RoR2Content.Buffs).GetField(name)?.GetValue(null) as BuffDef;
         return path.StartsWith("Shaders/") ? Shader.Find(path) : null;
     }
-    // The same objects as RoR2Content.Buffs.
-    static IEnumerable<BuffDef> GameBuffs() => typeof(RoR2Content.Buffs).GetFields(BindingFlags.Public | BindingFlags.Static).Select(f => f.GetValue(null)).OfType<BuffDef>();
     static GameObject Prefab(string name, params Type[] components)
     {
         var root = new GameObject(name) { isPrefab = true };
@@ -53,13 +50,10 @@ public static class LegacyResourcesAPI
         child.transform.SetParent(parent.transform, false);
         return child;
     }
-    static EntityStateMachine Machine(GameObject root, string name, Type main, Type initial)
+    static void Machine(GameObject root, string name, Type main, Type initial)
     {
         var machine = root.AddComponent<EntityStateMachine>();
-        machine.customName = name;
-        machine.mainStateType = new SerializableEntityStateType(main);
-        machine.initialStateType = new SerializableEntityStateType(initial);
-        return machine;
+        (machine.customName, machine.mainStateType, machine.initialStateType) = (name, new SerializableEntityStateType(main), new SerializableEntityStateType(initial));
     }
     static GameObject Body(string name, string token, float health, float speed, bool beetle)
     {
@@ -67,12 +61,7 @@ public static class LegacyResourcesAPI
             typeof(KinematicCharacterController.KinematicCharacterMotor), typeof(CharacterMotor), typeof(CharacterDirection), typeof(CameraTargetParams), typeof(SkillLocator));
         var model = Child(root, beetle ? "mdlBeetle" : "mdlCommando");
         var body = root.GetComponent<CharacterBody>();
-        body.baseNameToken = token;
-        body.baseMaxHealth = health;
-        body.levelMaxHealth = health * 0.3f;
-        body.baseRegen = 1f;
-        body.baseMoveSpeed = speed;
-        body.levelDamage = 2.4f;
+        (body.baseNameToken, body.baseMaxHealth, body.levelMaxHealth, body.baseRegen, body.baseMoveSpeed, body.levelDamage) = (token, health, health * 0.3f, 1f, speed, 2.4f);
         body._defaultCrosshairPrefab = Load<GameObject>("Prefabs/Crosshair/StandardCrosshair");
         if (!beetle) body.preferredPodPrefab = Load<GameObject>("Prefabs/NetworkedObjects/SurvivorPod");
         root.GetComponent<CharacterDirection>().targetTransform = model.transform;
@@ -81,7 +70,7 @@ public static class LegacyResourcesAPI
         (locator.primary, locator.secondary, locator.utility, locator.special) = (skills[0], skills[1], skills[2], skills[3]);
         Machine(root, "Body", typeof(GenericCharacterMain), typeof(SpawnTeleporterState));
         Machine(root, "Weapon", typeof(Idle), typeof(Idle));
-        root.AddComponent<CharacterDeathBehavior>().deathState = new SerializableEntityStateType(typeof(GenericCharacterDeath));
+        root.AddComponent<CharacterDeathBehavior>().deathState = new(typeof(GenericCharacterDeath));
         root.AddComponent<SetStateOnHurt>();
         root.AddComponent<SfxLocator>();
         var modelLocator = root.AddComponent<ModelLocator>();
@@ -93,13 +82,9 @@ public static class LegacyResourcesAPI
         var group = model.AddComponent<HurtBoxGroup>();
         var hurtBoxObject = Child(model, "MainHurtbox");
         var capsule = hurtBoxObject.AddComponent<CapsuleCollider>();
-        capsule.center = new Vector3(0f, 1f, 0f);
-        capsule.radius = beetle ? 0.8f : 0.5f;
-        capsule.height = 2f;
+        (capsule.center, capsule.radius, capsule.height) = (new Vector3(0f, 1f, 0f), beetle ? 0.8f : 0.5f, 2f);
         var hurtBox = hurtBoxObject.AddComponent<HurtBox>();
-        hurtBox.healthComponent = root.GetComponent<HealthComponent>();
-        hurtBox.hurtBoxGroup = group;
-        hurtBox.isBullseye = true;
+        (hurtBox.healthComponent, hurtBox.hurtBoxGroup, hurtBox.isBullseye) = (root.GetComponent<HealthComponent>(), group, true);
         group.hurtBoxes = new[] { group.mainHurtBox = hurtBox };
         if (!beetle) return root;
         var renderer = Child(model, "BeetleMesh").AddComponent<SkinnedMeshRenderer>();
@@ -123,9 +108,7 @@ public static class LegacyResourcesAPI
         root.GetComponent<SphereCollider>().radius = 0.5f;
         root.GetComponent<ProjectileSimple>().desiredForwardSpeed = 40f;
         var explosion = root.GetComponent<ProjectileImpactExplosion>();
-        explosion.blastRadius = 11f;
-        explosion.destroyOnWorld = true;
-        explosion.impactEffect = Load<GameObject>(effects[0]);
+        (explosion.blastRadius, explosion.destroyOnWorld, explosion.impactEffect) = (11f, true, Load<GameObject>(effects[0]));
         return root;
     }
     // The game's own content pack.
@@ -136,8 +119,6 @@ public static class LegacyResourcesAPI
         pack.masterPrefabs.AddRange(new[] { "BeetleMaster", "CommandoMonsterMaster" }.Select(n => Load<GameObject>(Masters + n)));
         pack.projectilePrefabs.Add(Load<GameObject>(Grenade));
         pack.effectDefs.AddRange(effects.Select(p => new EffectDef(Load<GameObject>(p))));
-        pack.buffDefs.AddRange(GameBuffs());
-        pack.entityStateTypes.AddRange(new[] { typeof(Idle), typeof(GenericCharacterMain), typeof(SpawnTeleporterState), typeof(GenericCharacterDeath), typeof(StunState) });
         return pack;
     }
 }

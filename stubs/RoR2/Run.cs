@@ -5,130 +5,94 @@ using System.Linq;
 using System.Reflection;
 using RoR2.Achievements;
 using UnityEngine;
-namespace RoR2
+namespace RoR2;
+public enum DifficultyIndex { Invalid = -1, Easy, Normal, Hard }
+public class DifficultyDef { public float scalingValue; }
+// Drizzle, Rainstorm, Monsoon.
+public static class DifficultyCatalog
 {
-    public enum DifficultyIndex { Invalid = -1, Easy, Normal, Hard }
-    public class DifficultyDef { public float scalingValue; }
-    // Drizzle, Rainstorm, Monsoon.
-    public static class DifficultyCatalog
+    static readonly DifficultyDef[] defs = { new DifficultyDef { scalingValue = 1f }, new DifficultyDef { scalingValue = 2f }, new DifficultyDef { scalingValue = 3f } };
+    public static DifficultyDef GetDifficultyDef(DifficultyIndex index) => index >= 0 && (int)index < defs.Length ? defs[(int)index] : null;
+}
+public class GameEndingDef : ScriptableObject { public string cachedName; public bool isWin; }
+public static partial class RoR2Content
+{
+    public static class GameEndings
     {
-        static readonly DifficultyDef[] defs = { new DifficultyDef { scalingValue = 1f }, new DifficultyDef { scalingValue = 2f }, new DifficultyDef { scalingValue = 3f } };
-        public static DifficultyDef GetDifficultyDef(DifficultyIndex index) => index >= 0 && (int)index < defs.Length ? defs[(int)index] : null;
-    }
-    public class GameEndingDef : ScriptableObject { public string cachedName; public bool isWin; }
-    public static partial class RoR2Content
-    {
-        public static class GameEndings
+        public static readonly GameEndingDef MainEnding = Ending("MainEnding", true), ObliterationEnding = Ending("ObliterationEnding", false), StandardLoss = Ending("StandardLoss", false);
+        static GameEndingDef Ending(string name, bool isWin)
         {
-            public static readonly GameEndingDef MainEnding = Ending("MainEnding", true);
-            public static readonly GameEndingDef ObliterationEnding = Ending("ObliterationEnding", false);
-            public static readonly GameEndingDef StandardLoss = Ending("StandardLoss", false);
-            static GameEndingDef Ending(string name, bool isWin)
-            {
-                var def = ScriptableObject.CreateInstance<GameEndingDef>();
-                def.name = def.cachedName = name;
-                def.isWin = isWin;
-                return def;
-            }
-        }
-    }
-    public class RunReport { public GameEndingDef gameEnding; }
-    // Stand-in: a run is a Run component on a scene object; its difficulty fixes the coefficient.
-    public class Run : MonoBehaviour
-    {
-        public static Run instance { get; private set; }
-        public static event Action<Run, RunReport> onClientGameOverGlobal;
-        public DifficultyIndex selectedDifficulty = DifficultyIndex.Normal;
-        bool gameOver;
-        public float difficultyCoefficient => DifficultyCatalog.GetDifficultyDef(selectedDifficulty)?.scalingValue ?? 1f;
-        void Awake() => instance = this;
-        void OnDestroy()
-        {
-            if (instance == this) instance = null;
-        }
-        public void BeginGameOver(GameEndingDef gameEndingDef)
-        {
-            if (gameOver) return;
-            gameOver = true;
-            onClientGameOverGlobal?.Invoke(this, new RunReport { gameEnding = gameEndingDef });
-        }
-    }
-    [AttributeUsage(AttributeTargets.Class)]
-    public class RegisterAchievementAttribute : Attribute
-    {
-        public readonly string identifier, unlockableRewardIdentifier;
-        public RegisterAchievementAttribute(string identifier, string unlockableRewardIdentifier, string prerequisiteAchievementIdentifier, uint lunarCoinReward, Type serverTrackerType = null)
-        {
-            this.identifier = identifier;
-            this.unlockableRewardIdentifier = unlockableRewardIdentifier;
-        }
-    }
-    public static class AchievementManager
-    {
-        public static event Action<string> onAchievementGranted;
-        static readonly Dictionary<LocalUser, List<BaseAchievement>> installed = new Dictionary<LocalUser, List<BaseAchievement>>();
-        // Every loaded class marked [RegisterAchievement] that the user has not earned yet starts tracking.
-        public static void Install(LocalUser user)
-        {
-            Uninstall(user);
-            var list = installed[user] = new List<BaseAchievement>();
-            foreach (var type in AppDomain.CurrentDomain.GetAssemblies().SelectMany(LoadableTypes))
-            {
-                var attribute = type.GetCustomAttribute<RegisterAchievementAttribute>();
-                if (attribute == null || type.IsAbstract || !typeof(BaseAchievement).IsAssignableFrom(type)) continue;
-                if (user.userProfile.HasAchievement(attribute.identifier)) continue;
-                var achievement = (BaseAchievement)Activator.CreateInstance(type);
-                achievement.localUser = user;
-                achievement.userProfile = user.userProfile;
-                achievement.registration = attribute;
-                list.Add(achievement);
-                achievement.OnInstall();
-            }
-        }
-        static void Uninstall(LocalUser user)
-        {
-            if (!installed.TryGetValue(user, out var list)) return;
-            installed.Remove(user);
-            foreach (var achievement in list) achievement.OnUninstall();
-        }
-        static IEnumerable<Type> LoadableTypes(Assembly assembly)
-        {
-            try { return assembly.GetTypes(); }
-            catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); }
-        }
-        internal static void Grant(BaseAchievement achievement)
-        {
-            var id = achievement.registration.identifier;
-            if (achievement.userProfile.HasAchievement(id)) return;
-            achievement.userProfile.AddAchievement(id);
-            var reward = UnlockableCatalog.GetUnlockableDef(achievement.registration.unlockableRewardIdentifier);
-            if (reward) achievement.userProfile.GrantUnlockable(reward);
-            if (installed.TryGetValue(achievement.localUser, out var list) && list.Remove(achievement)) achievement.OnUninstall();
-            onAchievementGranted?.Invoke(id);
+            var def = ScriptableObject.CreateInstance<GameEndingDef>();
+            def.name = def.cachedName = name;
+            def.isWin = isWin;
+            return def;
         }
     }
 }
-namespace RoR2.Achievements
+public class RunReport { public GameEndingDef gameEnding; }
+// Stand-in: a run is a Run component on a scene object; its difficulty fixes the coefficient.
+public class Run : MonoBehaviour
 {
-    public abstract class BaseAchievement
+    public static Run instance { get; private set; }
+    public static event Action<Run, RunReport> onClientGameOverGlobal;
+    public DifficultyIndex selectedDifficulty = DifficultyIndex.Normal;
+    bool gameOver;
+    public float difficultyCoefficient => DifficultyCatalog.GetDifficultyDef(selectedDifficulty)?.scalingValue ?? 1f;
+    void Awake() => instance = this;
+    void OnDestroy() { if (instance == this) instance = null; }
+    public void BeginGameOver(GameEndingDef gameEndingDef)
     {
-        public LocalUser localUser;
-        public UserProfile userProfile;
-        internal RegisterAchievementAttribute registration;
-        public virtual void OnInstall() { }
-        public virtual void OnUninstall() { }
-        public void Grant() => AchievementManager.Grant(this);
+        if (gameOver) return;
+        gameOver = true;
+        onClientGameOverGlobal?.Invoke(this, new RunReport { gameEnding = gameEndingDef });
     }
 }
-namespace RoR2.WwiseUtils
+[AttributeUsage(AttributeTargets.Class)]
+public class RegisterAchievementAttribute : Attribute
 {
-    public class SoundbankLoader : MonoBehaviour
+    public readonly string identifier, unlockableRewardIdentifier;
+    public RegisterAchievementAttribute(string identifier, string unlockableRewardIdentifier, string prerequisiteAchievementIdentifier, uint lunarCoinReward, Type serverTrackerType = null)
+        => (this.identifier, this.unlockableRewardIdentifier) = (identifier, unlockableRewardIdentifier);
+}
+public static class AchievementManager
+{
+    public static event Action<string> onAchievementGranted;
+    static readonly Dictionary<LocalUser, List<BaseAchievement>> installed = new();
+    // Every loaded class marked [RegisterAchievement] that the user has not earned yet starts tracking.
+    public static void Install(LocalUser user)
     {
-        public string[] soundbankStrings;
-        void Start()
+        Uninstall(user);
+        var list = installed[user] = new List<BaseAchievement>();
+        foreach (var type in AppDomain.CurrentDomain.GetAssemblies().SelectMany(LoadableTypes))
         {
-            if (soundbankStrings == null) return;
-            foreach (var bank in soundbankStrings) AkSoundEngine.LoadBank(bank);
+            var attribute = type.GetCustomAttribute<RegisterAchievementAttribute>();
+            if (attribute == null || type.IsAbstract || !typeof(BaseAchievement).IsAssignableFrom(type)) continue;
+            if (user.userProfile.HasAchievement(attribute.identifier)) continue;
+            var achievement = (BaseAchievement)Activator.CreateInstance(type);
+            (achievement.localUser, achievement.userProfile, achievement.registration) = (user, user.userProfile, attribute);
+            list.Add(achievement);
+            achievement.OnInstall();
         }
+    }
+    static void Uninstall(LocalUser user)
+    {
+        if (!installed.TryGetValue(user, out var list)) return;
+        installed.Remove(user);
+        foreach (var achievement in list) achievement.OnUninstall();
+    }
+    static IEnumerable<Type> LoadableTypes(Assembly assembly)
+    {
+        try { return assembly.GetTypes(); }
+        catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); }
+    }
+    internal static void Grant(BaseAchievement achievement)
+    {
+        var id = achievement.registration.identifier;
+        if (achievement.userProfile.HasAchievement(id)) return;
+        achievement.userProfile.AddAchievement(id);
+        var reward = UnlockableCatalog.GetUnlockableDef(achievement.registration.unlockableRewardIdentifier);
+        if (reward) achievement.userProfile.GrantUnlockable(reward);
+        if (installed.TryGetValue(achievement.localUser, out var list) && list.Remove(achievement)) achievement.OnUninstall();
+        onAchievementGranted?.Invoke(id);
     }
 }

@@ -32,12 +32,8 @@ public class Material : Object
 }
 public class Texture : Object { }
 public class Texture2D : Texture { }
-public class Sprite : Object { public Texture2D texture; }
-public class TextAsset : Object
-{
-    public string text { get; }
-    public TextAsset(string text = "") => this.text = text;
-}
+public class Sprite : Object { }
+public class TextAsset : Object { public string text { get; } public TextAsset(string text = "") => this.text = text; }
 public class AssetBundle : Object
 {
     readonly List<Object> assets = new();
@@ -45,8 +41,7 @@ public class AssetBundle : Object
     {
         if (!File.Exists(path)) return null;
         var b = new AssetBundle { name = Path.GetFileName(path) };
-        b.Read(File.ReadAllLines(path), Path.GetDirectoryName(Path.GetFullPath(path)));
-        return b;
+        b.Read(File.ReadAllLines(path), Path.GetDirectoryName(Path.GetFullPath(path))); return b;
     }
     static bool Named(Object a, string n) => string.Equals(a.name, Path.GetFileNameWithoutExtension(n), StringComparison.OrdinalIgnoreCase);
     public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T));
@@ -65,7 +60,7 @@ public class AssetBundle : Object
             Vector3 V(string k, Vector3 d) => kv.TryGetValue(k, out var v) ? (Vector3)Parse(v, typeof(Vector3), r) : d;
             switch (w[0])
             {
-                case "texture": var tex = new Texture2D { name = w[1] }; assets.Add(tex); assets.Add(new Sprite { name = w[1], texture = tex }); break;
+                case "texture": assets.Add(new Texture2D { name = w[1] }); assets.Add(new Sprite { name = w[1] }); break;
                 case "material": assets.Add(new Material(Shader.Find(w.Length > 2 ? w[2] : "Standard")) { name = w[1] }); break;
                 case "text": assets.Add(new TextAsset(File.ReadAllText(Path.Combine(dir, w[2]))) { name = w[1] }); break;
                 case "prefab": assets.Add(root = new GameObject(w[1], typeof(Transform), false) { isPrefab = true }); break;
@@ -91,10 +86,7 @@ public class AssetBundle : Object
     static Type TypeOf(string n) => (n.Contains('.') ? new[] { n } : new[] { "UnityEngine." + n, "RoR2." + n })
         .SelectMany(full => AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(full))).FirstOrDefault(t => t != null) ?? throw new FormatException("bundle type: " + n);
     void Set(Component c, string field, string value, GameObject root)
-    {
-        var f = c.GetType().GetField(field) ?? throw new FormatException("bundle field: " + field);
-        f.SetValue(c, Parse(value, f.FieldType, root));
-    }
+    { var f = c.GetType().GetField(field) ?? throw new FormatException("bundle field: " + field); f.SetValue(c, Parse(value, f.FieldType, root)); }
     object Parse(string v, Type t, GameObject root)
     {
         if (t.IsArray)
@@ -115,9 +107,7 @@ public class AssetBundle : Object
         {
             // A locator entry: the child's name and transform.
             var s = Activator.CreateInstance(t);
-            t.GetField("name").SetValue(s, v);
-            tf.SetValue(s, Find(root, v).tf);
-            return s;
+            t.GetField("name").SetValue(s, v); tf.SetValue(s, Find(root, v).tf); return s;
         }
         return Convert.ChangeType(v, t, CultureInfo.InvariantCulture);
     }

@@ -3,29 +3,24 @@ using System;
 using System.Collections.Generic;
 namespace UnityEngine.Networking;
 [AttributeUsage(AttributeTargets.Method)] public class ServerAttribute : Attribute { }
-public struct NetworkInstanceId { public uint Value; }
 // One host: server and client are the same process.
 public static class NetworkServer
 {
     public static bool active = true;
     internal static readonly Dictionary<uint, NetworkIdentity> objects = new();
     internal static uint next;
-    public static GameObject FindLocalObject(NetworkInstanceId id) => objects.TryGetValue(id.Value, out var n) && n ? n.gameObject : null;
+    public static GameObject FindLocalObject(uint id) => objects.TryGetValue(id, out var n) && n ? n.gameObject : null;
 }
-public static class NetworkClient { public static bool active = true; }
 public class NetworkIdentity : MonoBehaviour
 {
-    public NetworkInstanceId netId { get; private set; }
-    public bool hasAuthority => true;
-    void Awake() => NetworkServer.objects[(netId = new NetworkInstanceId { Value = ++NetworkServer.next }).Value] = this;
-    void OnDestroy() => NetworkServer.objects.Remove(netId.Value);
+    internal uint netId;
+    void Awake() => NetworkServer.objects[netId = ++NetworkServer.next] = this;
+    void OnDestroy() => NetworkServer.objects.Remove(netId);
 }
 public class NetworkBehaviour : MonoBehaviour
 {
     public uint syncVarDirtyBits { get; private set; }
     public void SetDirtyBit(uint bits) => syncVarDirtyBits |= bits;
-    public bool isServer => NetworkServer.active;
-    public bool hasAuthority => true;
     public virtual bool OnSerialize(NetworkWriter writer, bool initialState) => false;
     public virtual void OnDeserialize(NetworkReader reader, bool initialState) { }
 }
@@ -37,7 +32,7 @@ public class NetworkWriter
     public void Write(float v) => bytes.AddRange(BitConverter.GetBytes(v));
     public void Write(Vector3 v) { Write(v.x); Write(v.y); Write(v.z); }
     // Its own overload, or a GameObject would bind to Write(bool) through the implicit bool. Writes its netId (0: none).
-    public void Write(GameObject g) => Write(g && g.GetComponent<NetworkIdentity>() is NetworkIdentity n ? n.netId.Value : 0u);
+    public void Write(GameObject g) => Write(g && g.GetComponent<NetworkIdentity>() is NetworkIdentity n ? n.netId : 0u);
     public void WritePackedUInt32(uint v) => Write(v);
 }
 public class NetworkReader
@@ -49,6 +44,6 @@ public class NetworkReader
     public uint ReadUInt32() { pos += 4; return BitConverter.ToUInt32(bytes, pos - 4); }
     public float ReadSingle() { pos += 4; return BitConverter.ToSingle(bytes, pos - 4); }
     public Vector3 ReadVector3() => new(ReadSingle(), ReadSingle(), ReadSingle());
-    public GameObject ReadGameObject() => NetworkServer.FindLocalObject(new NetworkInstanceId { Value = ReadUInt32() });
+    public GameObject ReadGameObject() => NetworkServer.FindLocalObject(ReadUInt32());
     public uint ReadPackedUInt32() => ReadUInt32();
 }

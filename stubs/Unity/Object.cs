@@ -23,19 +23,14 @@ public class Object
     public static void Destroy(Object o, float t = 0f) { if (o) World.pending.Add((o, Time.time + t)); }
     public static void DestroyImmediate(Object o) { if (o) World.Kill(o); }
     public static T Instantiate<T>(T original) where T : Object => (T)Clone.Copy(original, null);
-    public static T Instantiate<T>(T original, Transform parent, bool worldStays = false) where T : Object => (T)Clone.Copy(original, parent, worldStays);
-    public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent = null) where T : Object
-        => (T)Clone.Copy(original, parent, false, t => { t.position = position; t.rotation = rotation; });
+    public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone.Copy(original, parent);
+    public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+        => (T)Clone.Copy(original, null, t => { t.position = position; t.rotation = rotation; });
 }
 public class ScriptableObject : Object
 {
     public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-    public static ScriptableObject CreateInstance(Type t)
-    {
-        var so = (ScriptableObject)Activator.CreateInstance(t, true);
-        World.Send(so, "Awake");
-        return so;
-    }
+    public static ScriptableObject CreateInstance(Type t) { var so = (ScriptableObject)Activator.CreateInstance(t, true); World.Send(so, "Awake"); return so; }
 }
 public class Component : Object
 {
@@ -45,11 +40,9 @@ public class Component : Object
     public Transform transform => go.tf;
     public override string name { get => go.name; set => go.name = value; }
     public T GetComponent<T>() => go.GetComponent<T>();
-    public Component GetComponent(Type t) => go.GetComponent(t);
     public T[] GetComponents<T>() => go.GetComponents<T>();
     public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
     public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-    public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
 }
 public class Behaviour : Component
 {
@@ -61,23 +54,13 @@ public class MonoBehaviour : Behaviour
     public Coroutine StartCoroutine(IEnumerator routine)
     {
         var co = new Coroutine { owner = this };
-        co.stack.Push(routine);
-        World.coroutines.Add(co);
-        World.Advance(co);
+        co.stack.Push(routine); World.coroutines.Add(co); World.Advance(co);
         return co;
     }
-    public void StopCoroutine(Coroutine co) { if (co != null) co.done = true; }
 }
-public class YieldInstruction { }
-public class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) => this.seconds = seconds; }
-public class Coroutine : YieldInstruction
-{
-    internal MonoBehaviour owner;
-    internal Stack<IEnumerator> stack = new();
-    internal float until;
-    internal bool done;
-}
-public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+public class WaitForSeconds { internal float seconds; public WaitForSeconds(float seconds) => this.seconds = seconds; }
+public class Coroutine { internal MonoBehaviour owner; internal Stack<IEnumerator> stack = new(); internal float until; internal bool done; }
+public enum PrimitiveType { Sphere, Capsule, Cube }
 public class GameObject : Object
 {
     internal List<Component> comps = new();
@@ -85,19 +68,14 @@ public class GameObject : Object
     bool _active = true, _prefab;
     internal bool inWorld;
     public int layer;
-    public string tag = "Untagged";
     public GameObject(string name = "New Game Object", params Type[] components) : this(name, components.Contains(typeof(RectTransform)) ? typeof(RectTransform) : typeof(Transform), true)
-    {
-        foreach (var t in components) AddComponent(t);
-    }
+        { foreach (var t in components) AddComponent(t); }
     internal GameObject(string name, Type transformType, bool register)
     {
-        this.name = name;
-        tf = (Transform)Attach((Component)Activator.CreateInstance(transformType, true));
+        (this.name, tf) = (name, (Transform)Attach((Component)Activator.CreateInstance(transformType, true)));
         if (register) World.Add(this);
     }
     public Transform transform => tf;
-    public GameObject gameObject => this;
     public bool activeSelf => _active;
     public bool activeInHierarchy => _active && !destroyed && (tf.parent ? tf.parent.gameObject.activeInHierarchy : !_prefab && inWorld);
     // Stand-in: a prefab root and its children get no messages and outlive World.Reset.
@@ -110,8 +88,7 @@ public class GameObject : Object
             if (!GetComponent(r.type)) AddComponent(r.type);
         if (typeof(Transform).IsAssignableFrom(t)) return t.IsInstanceOfType(tf) ? tf : tf = tf.Retype(t);
         var c = Attach((Component)Activator.CreateInstance(t, true));
-        World.Refresh(c);
-        return c;
+        World.Refresh(c); return c;
     }
     internal Component Attach(Component c) { c.go = this; comps.Add(c); return c; }
     public T GetComponent<T>() => GetComponents<T>().FirstOrDefault();
@@ -120,19 +97,10 @@ public class GameObject : Object
     public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
     public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         => !includeInactive && !_active ? new T[0] : GetComponents<T>().Concat(tf.children.SelectMany(c => c.go.GetComponentsInChildren<T>(includeInactive))).ToArray();
-    public T GetComponentInParent<T>()
-    {
-        for (var t = tf; t; t = t.parent) if (t.go.GetComponent<T>() is T c) return c;
-        return default;
-    }
     public static GameObject CreatePrimitive(PrimitiveType type)
-    {
-        var g = new GameObject(type.ToString(), typeof(MeshRenderer));
-        g.AddComponent(type == PrimitiveType.Sphere ? typeof(SphereCollider) : type == PrimitiveType.Capsule ? typeof(CapsuleCollider) : typeof(BoxCollider));
-        return g;
-    }
+        => new GameObject(type.ToString(), typeof(MeshRenderer), type == PrimitiveType.Sphere ? typeof(SphereCollider) : type == PrimitiveType.Capsule ? typeof(CapsuleCollider) : typeof(BoxCollider));
 }
-public class Transform : Component, IEnumerable
+public class Transform : Component
 {
     [SerializeField] internal Vector3 lp;
     [SerializeField] internal Quaternion lr = Quaternion.identity;
@@ -141,11 +109,6 @@ public class Transform : Component, IEnumerable
     internal List<Transform> children = new();
     public Transform parent { get => _parent; set => SetParent(value, true); }
     public Transform root => _parent ? _parent.root : this;
-    public int childCount => children.Count;
-    public Transform GetChild(int i) => children[i];
-    public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
-    // A name, or a path of names split by '/'.
-    public Transform Find(string path) => path.Split('/').Aggregate(this, (t, n) => t ? t.children.FirstOrDefault(c => c.name == n) : null);
     public Vector3 localPosition { get => lp; set => lp = value; }
     public Quaternion localRotation { get => lr; set => lr = value; }
     public Vector3 localScale { get => ls; set => ls = value; }
@@ -153,17 +116,13 @@ public class Transform : Component, IEnumerable
     public Quaternion rotation { get => _parent ? _parent.rotation * lr : lr; set => lr = _parent ? Quaternion.Inverse(_parent.rotation) * value : value; }
     public Vector3 lossyScale => _parent ? Vector3.Scale(_parent.lossyScale, ls) : ls;
     public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
-    public Vector3 right => rotation * Vector3.right;
-    public Vector3 up => rotation * Vector3.up;
     public Vector3 TransformPoint(Vector3 p) { var v = lp + lr * Vector3.Scale(ls, p); return _parent ? _parent.TransformPoint(v) : v; }
     public Vector3 InverseTransformPoint(Vector3 p) => Vector3.Scale(Quaternion.Inverse(lr) * ((_parent ? _parent.InverseTransformPoint(p) : p) - lp), Inv(ls));
     static Vector3 Inv(Vector3 s) => new(1 / s.x, 1 / s.y, 1 / s.z);
     public void SetParent(Transform p, bool worldPositionStays = true)
     {
         Vector3 wp = position, sc = lossyScale; Quaternion wr = rotation;
-        _parent?.children.Remove(this);
-        _parent = p;
-        p?.children.Add(this);
+        _parent?.children.Remove(this); _parent = p; p?.children.Add(this);
         if (worldPositionStays) { position = wp; rotation = wr; ls = p ? Vector3.Scale(sc, Inv(p.lossyScale)) : sc; }
         World.Refresh(go);
     }
@@ -174,21 +133,14 @@ public class Transform : Component, IEnumerable
         foreach (var c in children) c._parent = n;
         if (_parent) _parent.children[_parent.children.IndexOf(this)] = n;
         go.comps[go.comps.IndexOf(this)] = n;
-        destroyed = true;
-        return n;
+        destroyed = true; return n;
     }
 }
-public class RectTransform : Transform { public Vector2 anchorMin, anchorMax, sizeDelta, offsetMin, offsetMax, anchoredPosition; }
-public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+public class RectTransform : Transform { public Vector2 anchorMin, anchorMax, sizeDelta, offsetMin, offsetMax; }
+public enum RenderMode { ScreenSpaceOverlay, WorldSpace }
 [RequireComponent(typeof(RectTransform))]
 public class Canvas : Behaviour { public RenderMode renderMode; public int sortingOrder; }
-public static class Time { public static float time, fixedTime, deltaTime, fixedDeltaTime = 0.02f, timeScale = 1f; public static int frameCount; }
-public static class Debug
-{
-    public static void Log(object m) => Console.WriteLine(m);
-    public static void LogWarning(object m) => Console.WriteLine("[Warning] " + m);
-    public static void LogError(object m) => Console.WriteLine("[Error] " + m);
-}
+public static class Time { public static float time, fixedTime, deltaTime, fixedDeltaTime = 0.02f; public static int frameCount; }
 // Stand-in for the engine's player loop.
 public static class World
 {
@@ -202,16 +154,8 @@ public static class World
     public static IEnumerable<GameObject> Objects => all.Where(g => !g.destroyed && !g.isPrefab).ToList();
     internal static void Add(GameObject g) { g.inWorld = true; all.Add(g); }
     // A copy of original that is a prefab (no messages), as the modding library's clone.
-    public static GameObject ClonePrefab(GameObject original, string name)
-    {
-        var g = (GameObject)Clone.Copy(original, null, false, t => t.go.isPrefab = true);
-        g.name = name;
-        return g;
-    }
-    public static void Step(float seconds)
-    {
-        for (int i = Math.Max(1, (int)Math.Round(seconds / Time.fixedDeltaTime)); i > 0; i--) Tick();
-    }
+    public static GameObject ClonePrefab(GameObject original, string name) { var g = (GameObject)Clone.Copy(original, null, t => t.go.isPrefab = true); g.name = name; return g; }
+    public static void Step(float seconds) { for (int i = Math.Max(1, (int)Math.Round(seconds / Time.fixedDeltaTime)); i > 0; i--) Tick(); }
     static void Tick()
     {
         clock += Time.fixedDeltaTime;
@@ -221,10 +165,8 @@ public static class World
         foreach (var m in new[] { "FixedUpdate", "Update", "LateUpdate" })
             foreach (var c in Live(gos)) if (c.started && c.live) Send(c, m);
         foreach (var co in coroutines.ToArray())
-        {
             if (!co.owner || !co.owner.go.activeInHierarchy) co.done = true;
             else if (!co.done && Time.time >= co.until - 1e-4f && !(co.stack.Peek().Current is Coroutine w && !w.done)) Advance(co);
-        }
         coroutines.RemoveAll(co => co.done);
         foreach (var p in pending.ToArray()) if (p.at <= Time.time + 1e-4f) { pending.Remove(p); if (p.o) Kill(p.o); }
         all.RemoveAll(g => g.destroyed);
@@ -246,18 +188,16 @@ public static class World
             foreach (var c in g.comps.ToArray()) if (c != g.tf) Kill(c);
             g.destroyed = g.tf.destroyed = true;
             g.tf.parent?.children.Remove(g.tf);
+            return;
         }
-        else if (o is Transform t) Kill(t.go);
-        else
+        if (o is Transform t) { Kill(t.go); return; }
+        if (o is Component c2)
         {
-            if (o is Component c)
-            {
-                if (c.live) { c.live = false; Send(c, "OnDisable"); }
-                if (c.awoken) Send(c, "OnDestroy");
-                c.go.comps.Remove(c);
-            }
-            o.destroyed = true;
+            if (c2.live) { c2.live = false; Send(c2, "OnDisable"); }
+            if (c2.awoken) Send(c2, "OnDestroy");
+            c2.go.comps.Remove(c2);
         }
+        o.destroyed = true;
     }
     internal static void Refresh(GameObject g)
     {
@@ -279,13 +219,13 @@ public static class World
         if (!methods.TryGetValue((type, name), out var m))
         {
             for (var t = type; m == null && t != null; t = t.BaseType)
-                m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                m = t.GetMethod(name, Clone.All | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
             methods[(type, name)] = m;
         }
         try { return m?.Invoke(target, null); }
         catch (TargetInvocationException e) { Error(e.InnerException); return null; }
     }
-    static void Error(Exception e) { errors.Add(e); Debug.LogError(e); }
+    static void Error(Exception e) { errors.Add(e); Console.WriteLine("[Error] " + e); }
     // Runs a coroutine to its next yield: null waits a step, WaitForSeconds its time (at least a step), a Coroutine its end; an IEnumerator runs nested.
     internal static void Advance(Coroutine co)
     {
@@ -304,22 +244,21 @@ public static class World
 // Instantiate: a serialized deep copy, as the engine makes it.
 static class Clone
 {
+    internal const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
     static readonly Dictionary<Type, FieldInfo[]> fields = new();
-    internal static Object Copy(Object original, Transform parent, bool worldStays = false, Action<Transform> place = null)
+    internal static Object Copy(Object original, Transform parent, Action<Transform> place = null)
     {
         var map = new Dictionary<object, object>();
         if (!(original is GameObject || original is Component))
         {
             var o = (Object)Activator.CreateInstance(original.GetType(), true);
-            CopyFields(original, o, map);
-            o.name = original.name + "(Clone)";
-            return o;
+            CopyFields(original, o, map); o.name = original.name + "(Clone)"; return o;
         }
         var src = original as GameObject ?? ((Component)original).go;
         var copy = CopyTree(src, map);
         copy.name = src.name + "(Clone)";
         foreach (var kv in map) if (kv.Key is Component c) CopyFields(c, kv.Value, map);
-        if (parent) copy.tf.SetParent(parent, worldStays);
+        if (parent) copy.tf.SetParent(parent, false);
         place?.Invoke(copy.tf);
         foreach (var v in map.Values) if (v is GameObject g) World.Add(g);
         World.Refresh(copy);
@@ -327,9 +266,8 @@ static class Clone
     }
     static GameObject CopyTree(GameObject src, Dictionary<object, object> map)
     {
-        var g = new GameObject(src.name, src.tf.GetType(), false) { layer = src.layer, tag = src.tag };
-        g.SetActive(src.activeSelf);
-        map[src] = g; map[src.tf] = g.tf;
+        var g = new GameObject(src.name, src.tf.GetType(), false) { layer = src.layer };
+        g.SetActive(src.activeSelf); map[src] = g; map[src.tf] = g.tf;
         foreach (var c in src.comps) if (c != src.tf) map[c] = g.Attach((Component)Activator.CreateInstance(c.GetType(), true));
         foreach (var ch in src.tf.children) CopyTree(ch.go, map).tf.SetParent(g.tf, false);
         return g;
@@ -340,21 +278,15 @@ static class Clone
         if (fields.TryGetValue(type, out var f)) return f;
         var list = new List<FieldInfo>();
         for (var t = type; t != null && t != typeof(Object) && t != typeof(object) && t != typeof(ValueType); t = t.BaseType)
-            list.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+            list.AddRange(t.GetFields(All | BindingFlags.DeclaredOnly)
                 .Where(fi => (fi.IsPublic || fi.IsDefined(typeof(SerializeField))) && !fi.IsNotSerialized && !fi.IsInitOnly && Serialized(fi.FieldType)));
         return fields[type] = list.ToArray();
     }
-    static bool Serialized(Type t)
-    {
-        if (t.IsArray) return Serialized(t.GetElementType());
-        if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serialized(t.GetGenericArguments()[0]);
-        return t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || typeof(Type).IsAssignableFrom(t)
+    static bool Serialized(Type t) => t.IsArray ? Serialized(t.GetElementType())
+        : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? Serialized(t.GetGenericArguments()[0])
+        : t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || typeof(Type).IsAssignableFrom(t)
             || t.IsClass && t != typeof(object) && t.IsSerializable && !t.IsGenericType && !typeof(Delegate).IsAssignableFrom(t);
-    }
-    static void CopyFields(object from, object to, Dictionary<object, object> map)
-    {
-        foreach (var f in Fields(from.GetType())) f.SetValue(to, Value(f.GetValue(from), map));
-    }
+    static void CopyFields(object from, object to, Dictionary<object, object> map) { foreach (var f in Fields(from.GetType())) f.SetValue(to, Value(f.GetValue(from), map)); }
     // References into the copied hierarchy go to the copy; other engine objects are shared.
     static object Value(object v, Dictionary<object, object> map)
     {
@@ -367,15 +299,9 @@ static class Clone
             for (int i = 0; i < a.Length; i++) na.SetValue(Value(a.GetValue(i), map), i);
             return na;
         }
-        if (v is IList l)
-        {
-            var nl = (IList)Activator.CreateInstance(t);
-            foreach (var e in l) nl.Add(Value(e, map));
-            return nl;
-        }
-        var n = t.IsValueType ? v : t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+        if (v is IList l) { var nl = (IList)Activator.CreateInstance(t); foreach (var e in l) nl.Add(Value(e, map)); return nl; }
+        var n = t.IsValueType ? v : t.GetConstructor(All, null, Type.EmptyTypes, null) != null
             ? Activator.CreateInstance(t, true) : FormatterServices.GetUninitializedObject(t);
-        CopyFields(v, n, map);
-        return n;
+        CopyFields(v, n, map); return n;
     }
 }

@@ -1,10 +1,7 @@
 // Plain stand-in for the host (game/engine/loader/modding library), written for this project.
 using System.Collections.Generic;
 using UnityEngine;
-namespace UnityEngine.Rendering
-{
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
-}
+namespace UnityEngine.Rendering { public enum ShadowCastingMode { Off, On } }
 namespace UnityEngine.AddressableAssets
 {
     public struct AsyncOperationHandle<T> { public T WaitForCompletion() => default; }
@@ -20,17 +17,13 @@ namespace UnityEngine.UI
         public bool raycastTarget = true;
         public RectTransform rectTransform => transform as RectTransform;
     }
-    public class Image : Graphic { public Sprite sprite; }
+    public class Image : Graphic { }
     public class RawImage : Graphic { public Texture texture; public Rect uvRect = new(0, 0, 1, 1); }
-    public class CanvasScaler : Behaviour
-    {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-        public ScaleMode uiScaleMode;
-    }
+    public class CanvasScaler : Behaviour { public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize } public ScaleMode uiScaleMode; }
 }
 namespace TMPro
 {
-    public enum TextAlignmentOptions { TopLeft, Top, Left, Center, Right, Bottom }
+    public enum TextAlignmentOptions { TopLeft, Center }
     public class TMP_FontAsset : ScriptableObject { }
     public class TextMeshProUGUI : UnityEngine.UI.Graphic
     {
@@ -45,17 +38,14 @@ namespace TMPro
 }
 namespace KinematicCharacterController
 {
-    public class KinematicCharacterMotor : MonoBehaviour
-    {
-        // The body's own motor leaves the ground by its upward velocity.
-        public void ForceUnground(float time = 0.1f) { }
-    }
+    // The body's own motor leaves the ground by its upward velocity.
+    public class KinematicCharacterMotor : MonoBehaviour { public void ForceUnground(float time = 0.1f) { } }
 }
 public class AkGameObj : MonoBehaviour { }
-// Stand-in sound engine: records what is posted and loaded.
+// Stand-in sound engine: records what is posted.
 public static class AkSoundEngine
 {
-    public static List<string> posted = new(), banks = new();
+    public static List<string> posted = new();
     public static uint PostEvent(string eventName, GameObject gameObject) { posted.Add(eventName); return (uint)posted.Count; }
-    public static void LoadBank(string path) => banks.Add(path);
+    public static void LoadBank(string path) { }
 }
