@@ -16,7 +16,7 @@ namespace JJBAMod.Modules.BaseStates
         protected DamageTypeCombo damageType;
         protected float damageCoefficient, procCoefficient, pushForce, baseDuration, hitStopDuration, hitHopVelocity;
         protected float attackStartPercentTime, attackEndPercentTime, earlyExitPercentTime;
-        // Camera kick of a swing; the host's states offer no recoil to apply it to.
+        // Camera kick of a swing, mostly upward.
         protected float attackRecoil;
         protected Vector3 bonusForce;
         protected bool aimUser = true;
@@ -102,6 +102,7 @@ namespace JJBAMod.Modules.BaseStates
             swung = true;
             if (!string.IsNullOrEmpty(swingSoundString)) Util.PlaySound(swingSoundString, swingSoundSource ? swingSoundSource : gameObject);
             PlaySwingEffect();
+            AddRecoil(-attackRecoil, -2f * attackRecoil, -0.5f * attackRecoil, 0.5f * attackRecoil);
         }
 
         private void OnHitEnemyAuthority()

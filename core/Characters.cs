@@ -88,6 +88,9 @@ namespace JJBAMod.Modules.Characters
             body.baseArmor = info.armor;
             body.baseMoveSpeed = info.moveSpeed;
             body.baseJumpCount = info.jumpCount;
+            CameraTargetParams cameraParams = body.GetComponent<CameraTargetParams>();
+            cameraParams.pivotVerticalOffset = info.cameraParamsVerticalOffset;
+            cameraParams.cameraDepth = info.cameraParamsDepth;
         }
 
         // A named child without a renderer is left out; a renderer without a material keeps its own.

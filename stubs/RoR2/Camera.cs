@@ -35,13 +35,16 @@ public class CameraRigController : MonoBehaviour
         if (overrideCam != null) overrideCam.GetCameraState(this, ref currentCameraState);
         else if (targetBody)
         {
-            // Behind and above the body, looking where it aims.
+            // Behind and above the body as its camera params place it, looking where it aims, kicked by recoil.
             var bank = targetBody.GetComponent<InputBankTest>();
-            var aim = bank ? bank.aimDirection : targetBody.transform.forward;
+            var aim = (bank ? bank.aimDirection : targetBody.transform.forward).normalized;
             var camParams = targetBody.GetComponent<CameraTargetParams>();
-            currentCameraState.rotation = Quaternion.LookRotation(aim);
-            currentCameraState.position = targetBody.transform.position + Vector3.up * 1.75f - aim.normalized * 12f;
-            currentCameraState.fov = camParams && camParams.fovOverride > 0f ? camParams.fovOverride : baseFov;
+            currentCameraState.rotation = Quaternion.LookRotation(aim) * Quaternion.Euler(camParams.recoilPitch, camParams.recoilYaw, 0f);
+            currentCameraState.position = targetBody.transform.position + Vector3.up * camParams.pivotVerticalOffset + aim * camParams.cameraDepth;
+            currentCameraState.fov = camParams.fovOverride > 0f ? camParams.fovOverride : baseFov;
+            float settle = Mathf.Exp(-10f * Time.deltaTime);
+            camParams.recoilPitch *= settle;
+            camParams.recoilYaw *= settle;
         }
         if (hud && hud.mainContainer) hud.mainContainer.SetActive(overrideCam == null || overrideCam.IsHudAllowed(this));
     }

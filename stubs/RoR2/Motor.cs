@@ -75,4 +75,13 @@ public class CharacterDirection : MonoBehaviour
     }
     void FixedUpdate() { if (moveVector != Vector3.zero) forward = moveVector; }
 }
-public class CameraTargetParams : MonoBehaviour { public float fovOverride = -1f; }
+// Where the camera sits behind the body, and the pitch and yaw (degrees) a recoil kicked it by; it settles back.
+public class CameraTargetParams : MonoBehaviour
+{
+    public float fovOverride = -1f, pivotVerticalOffset = 1.6f, cameraDepth = -10f, recoilPitch, recoilYaw;
+    public void AddRecoil(float verticalMin, float verticalMax, float horizontalMin, float horizontalMax)
+    {
+        recoilPitch += Random.Range(verticalMin, verticalMax);
+        recoilYaw += Random.Range(horizontalMin, horizontalMax);
+    }
+}

@@ -59,6 +59,10 @@ public class BaseState : EntityState
         if (body) (attackSpeedStat, damageStat, moveSpeedStat) = (body.attackSpeed, body.damage, body.moveSpeed);
     }
     protected bool RollCrit() => characterBody && characterBody.RollCrit();
+    protected void AddRecoil(float verticalMin, float verticalMax, float horizontalMin, float horizontalMax)
+    {
+        if (cameraTargetParams) cameraTargetParams.AddRecoil(verticalMin, verticalMax, horizontalMin, horizontalMax);
+    }
     protected void StartAimMode(float duration = 2f, bool snap = false)
     {
         if (!inputBank || !characterDirection) return;
