@@ -147,7 +147,7 @@ namespace JJBAMod.Modules.Characters
     }
 
     // A playable character: the body, its display prefab and its SurvivorDef, with tokens named
-    // survivorTokenPrefix + NAME, DESCRIPTION, OUTRO_FLAVOR and OUTRO_FAILURE.
+    // survivorTokenPrefix + NAME, DESCRIPTION, LORE, OUTRO_FLAVOR and OUTRO_FAILURE.
     public abstract class SurvivorBase<T> : CharacterBase<T> where T : SurvivorBase<T>
     {
         public abstract string displayPrefabName { get; }
@@ -175,6 +175,7 @@ namespace JJBAMod.Modules.Characters
             survivorDef.primaryColor = bodyInfo.bodyColor;
             survivorDef.displayNameToken = survivorTokenPrefix + "NAME";
             survivorDef.descriptionToken = survivorTokenPrefix + "DESCRIPTION";
+            survivorDef.loreToken = survivorTokenPrefix + "LORE";
             survivorDef.outroFlavorToken = survivorTokenPrefix + "OUTRO_FLAVOR";
             survivorDef.mainEndingEscapeFailureFlavorToken = survivorTokenPrefix + "OUTRO_FAILURE";
             survivorDef.desiredSortPosition = bodyInfo.sortPosition;

@@ -176,7 +176,7 @@ public static class MasterCatalog
 }
 public class SurvivorDef : ScriptableObject
 {
-    public string cachedName, displayNameToken, descriptionToken, outroFlavorToken, mainEndingEscapeFailureFlavorToken;
+    public string cachedName, displayNameToken, descriptionToken, loreToken, outroFlavorToken, mainEndingEscapeFailureFlavorToken;
     public GameObject bodyPrefab, displayPrefab;
     public Color primaryColor;
     public float desiredSortPosition;
