@@ -69,7 +69,6 @@ namespace JJBAMod.Modules.Characters
             if (!prefabCharacterModel) prefabCharacterModel = model.AddComponent<CharacterModel>();
             prefabCharacterModel.body = prefabCharacterBody;
             prefabCharacterModel.baseRendererInfos = RendererInfos(model, customRendererInfos);
-            if (itemDisplays != null) itemDisplays.SetItemDisplays(prefabCharacterModel);
             SetupHurtBoxes(model, bodyPrefab.GetComponent<HealthComponent>());
 
             Content.AddCharacterBodyPrefab(bodyPrefab);
@@ -205,9 +204,8 @@ namespace JJBAMod.Modules.Characters
         public Material material;
     }
 
-    // A character's item displays, put on its model when the body is built.
+    // A character's item displays; a character without any gives null.
     public abstract class ItemDisplaysBase
     {
-        public abstract void SetItemDisplays(CharacterModel model);
     }
 }

@@ -162,7 +162,7 @@ public class Host : IDisposable
                 case "press": case "hold": case "release": Button(a[0], a[1].ToLowerInvariant()); break;
                 case "wait": for (float t = N(a[1]); t > 0.0001f; t -= Time.fixedDeltaTime) Step(); break;
                 case "hit": // the first living enemy hits Kira
-                    var enemy = Enemies().FirstOrDefault()?.gameObject;
+                    var enemy = Enemies().FirstOrDefault()?.gameObject ?? throw new InvalidOperationException("no living enemy to hit Kira");
                     Kira.healthComponent.TakeDamage(new DamageInfo { damage = N(a[1]), attacker = enemy, inflictor = enemy, position = Kira.corePosition, procCoefficient = 1f });
                     break;
                 case "give": Give(a[1], a.Length > 2 ? int.Parse(a[2]) : 1); break;
@@ -232,7 +232,7 @@ public class Host : IDisposable
     // The four input buttons, and the keys of the two extra slots; a press is down for one step.
     void Button(string how, string skill)
     {
-        var key = skill == "standspecial" ? KeyCode.F : skill == "ultimate" ? KeyCode.V : KeyCode.None;
+        var key = skill == "standspecial" ? JJBAMod.JJBAPlugin.standSpecialKey.Value : skill == "ultimate" ? JJBAMod.JJBAPlugin.ultimateKey.Value : KeyCode.None;
         if (key == KeyCode.None) ButtonOf(Kira.inputBank, skill).PushState(how != "release");
         else if (how == "release") Input.Release(key);
         else Input.Press(key);

@@ -45,6 +45,7 @@ namespace Tests
                 stand.UseStand(500f);
                 Assert.Equal(0f, stand.Gauge);
                 Assert.True(stand.IsBroken);
+                game.Do("wait 0.02");
                 Assert.True(game.Kira.moveSpeed < speed && game.Kira.armor < armor);
                 game.Do("wait 10");
                 Assert.InRange(stand.Gauge, 100f, 129f);
@@ -95,6 +96,9 @@ namespace Tests
                 stand.UseStand(0f);
                 Assert.Equal(10f, Hit(), 3);
                 Assert.Equal(120f, stand.Gauge, 3);
+                stand.Seal(1f, SealToken);
+                Assert.Equal(20f, Hit(), 3);
+                stand.Unseal();
 
                 // 4 left: the gauge takes 4, the rest goes to health, and the stand breaks
                 stand.UseStand(116f);
@@ -109,7 +113,8 @@ namespace Tests
                 Assert.True(stand.IsBroken && gauge > 0f);
                 float broken = Hit();
                 Assert.Equal(gauge, stand.Gauge);
-                Assert.Equal(16f / 20f, capped / broken, 3);
+                Assert.Equal(16f, capped, 3);
+                Assert.True(broken > 20f); // broken: more fragile
             }
         }
 

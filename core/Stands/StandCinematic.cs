@@ -67,7 +67,7 @@ namespace JJBAMod.Modules.Stands
 
         public static Track LoadTrack(TextAsset asset)
         {
-            // Every call builds a new table, so a failed or missing asset leaves it empty
+            // Every call builds a new table, so a missing asset gives an empty one
             // and Begin then refuses to start.
             var track = new Track();
             if (!asset)

@@ -37,7 +37,7 @@ namespace JJBAMod.Modules.Stands
         private Vector3 modelBaseScale;
         private Animator animator;
         private TextMeshProUGUI gaugeText;
-        private bool isOut;
+        private bool isOut, statsDirty;
         private float restAt;
         private string sealToken;
         private float sealEnd;
@@ -143,8 +143,8 @@ namespace JJBAMod.Modules.Stands
 
         public void OnIncomingDamageServer(DamageInfo damageInfo)
         {
-            // Only hits from others, and only while the stand is out to take them.
-            if (!isOut || IsBroken || damageInfo.rejected || !damageInfo.attacker || damageInfo.attacker == gameObject)
+            // Only hits from others, and only while the stand is out and free to take them.
+            if (!isOut || IsBroken || IsSealed || damageInfo.rejected || !damageInfo.attacker || damageInfo.attacker == gameObject)
                 return;
             float taken = Mathf.Min(damageInfo.damage * DamageShare, Gauge);
             damageInfo.damage -= taken;
@@ -162,6 +162,9 @@ namespace JJBAMod.Modules.Stands
 
         private void FixedUpdate()
         {
+            // Stats follow a break or a repair from the next step on, so the hit that breaks the stand is not itself made worse.
+            if (statsDirty && body) body.RecalculateStats();
+            statsDirty = false;
             if (acting && Time.fixedTime >= actionEnd) EndAction();
             if (isOut && !acting && Time.fixedTime >= restAt) SetOut(false);
             if (!isOut) SetGauge(Gauge + MaxGauge * RefillPerSecond * Time.fixedDeltaTime);
@@ -188,7 +191,7 @@ namespace JJBAMod.Modules.Stands
             if (broken == IsBroken)
                 return;
             IsBroken = broken;
-            if (body) body.RecalculateStats();
+            statsDirty = true;
         }
 
         private void ComeOut()

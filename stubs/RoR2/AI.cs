@@ -26,6 +26,7 @@ public class AISkillDriver : MonoBehaviour
 // Runs on the master: picks the first driver whose conditions hold and drives the body's input bank.
 public class BaseAI : MonoBehaviour
 {
+    const float chaseStopDistance = 1.5f;
     public bool fullVision;
     public float aimVectorDampTime, aimVectorMaxSpeed;
     static float Fraction(CharacterBody b) => b.healthComponent ? b.healthComponent.combinedHealth / Mathf.Max(1f, b.healthComponent.fullHealth) : 1f;
@@ -63,8 +64,11 @@ public class BaseAI : MonoBehaviour
         if (sd)
         {
             var to = target.corePosition - body.corePosition;
-            to = new Vector3(to.x, 0f, to.z).normalized;
-            move = sd.moveInputScale * (sd.movementType == AISkillDriver.MovementType.ChaseMoveTarget ? to
+            to = new Vector3(to.x, 0f, to.z);
+            // A chase stops at arm's length, since bodies do not push each other apart.
+            bool near = to.sqrMagnitude < chaseStopDistance * chaseStopDistance;
+            to = to.normalized;
+            move = sd.moveInputScale * (sd.movementType == AISkillDriver.MovementType.ChaseMoveTarget ? (near ? Vector3.zero : to)
                 : sd.movementType == AISkillDriver.MovementType.StrafeMovetarget ? Vector3.Cross(Vector3.up, to) : Vector3.zero);
             if (sd.aimType == AISkillDriver.AimType.AtMoveTarget) bank.aimDirection = (target.corePosition - body.aimOrigin).normalized;
             else if (sd.aimType == AISkillDriver.AimType.MoveDirection && move != Vector3.zero) bank.aimDirection = move.normalized;
