@@ -1,17 +1,11 @@
 using System;
 using System.IO;
-namespace Example;
+using Example;
 
 // dotnet run --project example [FILE]: the commands come from FILE, else from standard input.
-public static class Program
-{
-    public static int Main(string[] args)
-    {
-        using var host = new Host(Console.Out) { Echo = args.Length > 0 || Console.IsInputRedirected };
-        using TextReader input = args.Length > 0 ? File.OpenText(args[0]) : Console.In;
-        try { host.Load(); host.StartRun(); }
-        catch (InvalidOperationException e) { Console.WriteLine(e.Message); return 1; }
-        for (string line = input.ReadLine(); line != null && host.Run(line); line = input.ReadLine()) { }
-        return 0;
-    }
-}
+using var host = new Host(Console.Out) { Echo = args.Length > 0 || Console.IsInputRedirected };
+using TextReader input = args.Length > 0 ? File.OpenText(args[0]) : Console.In;
+try { host.Load(); host.StartRun(); }
+catch (InvalidOperationException e) { Console.WriteLine(e.Message); return 1; }
+for (string line = input.ReadLine(); line != null && host.Run(line); line = input.ReadLine()) { }
+return 0;

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
+using EntityStates;
 using JJBAMod.Modules.Stands;
 using JJBAMod.Survivors.Kira;
 using JJBAMod.Survivors.Kira.Components;
@@ -59,7 +60,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Primary_StandPunchesALockedEnemyFor240Percent()
+        public void Primary_StandPunchesALockedEnemyFor240PercentInACombo()
         {
             using (var game = new Game())
             {
@@ -67,6 +68,10 @@ namespace Tests
                 Assert.Equal(new[] { 28.8f }, Dealt(game, "TeltelixKiraBody#1", "BeetleBody#2"));
                 Assert.Equal(126f, Stand(game).Gauge, 2);
                 Assert.InRange(Stand(game).StandPosition.z, 3f, 5f); // out at the beetle, not hovering behind Kira
+                // a step lasts 0.75 s (stand) or 0.9 s (fists): a press 1.2 s after the last goes on, 1.9 s after starts over
+                game.Do("wait 0.9", "press primary", "wait 1.9", "press primary", "wait 1.2", "press primary", "wait 1.2", "press primary", "wait 0.1");
+                Animator model = game.Kira.GetComponent<ModelLocator>().modelTransform.GetComponent<Animator>();
+                Assert.Equal("12123", string.Concat(model.played.Where(s => s.StartsWith("StandPunch") || s.StartsWith("Slash")).Select(s => s[^1])));
             }
         }
 
@@ -152,14 +157,20 @@ namespace Tests
                 Assert.True(recorded.HasBuff(KiraBuffs.bitesTheDustMarkDebuff));
                 // the recorded enemy out of the 35 m reach; a new one far from the save, within 35 m of Kira
                 TeleportHelper.TeleportBody(recorded, new Vector3(0f, 0f, 60f));
-                game.Do("spawn Beetle monster 0 0 -40");
+                game.Do("spawn Beetle monster 0 0 -40", "wait 0.3"); // past its spawn state, which no stun interrupts
                 float fraction = stand.GaugeFraction;
                 Assert.InRange(fraction, 0.4f, 0.9f);
                 game.Do("press ultimate", "wait 0.5");
                 Assert.IsType<StandCinematic>(game.Host.Rig.overrideCam);
                 Assert.Contains("overlay title: KILLER QUEEN · DAISAN NO BAKUDAN · BITES THE DUST", game.Log);
                 Assert.Equal(0f, stand.Gauge, 1);
-                game.Do("wait 9");
+                Assert.All(CharacterBody.readOnlyInstancesList.Where(b => b.name.StartsWith("Beetle")),
+                    b => Assert.IsType<StunState>(EntityStateMachine.FindByCustomName(b.gameObject, "Body").state));
+                for (int i = 0; i < 90; i++)
+                {
+                    game.Do("wait 0.1");
+                    Assert.True(game.Host.Rig.currentCameraState.fov >= KiraAssets.bitesTheDustMinFov, $"fov {game.Host.Rig.currentCameraState.fov}");
+                }
                 Assert.Null(game.Host.Rig.overrideCam);
                 Assert.True(Vector3.Distance(game.Kira.footPosition, Vector3.zero) < 0.5f);
                 Assert.Equal(110f, game.Kira.healthComponent.health, 1);
@@ -173,25 +184,37 @@ namespace Tests
         }
 
         [Fact]
-        public void MonsterKira_FightsThePlayer()
+        public void MonsterKira_DashesSummonsAndPunches()
         {
             using (var game = new Game())
             {
-                game.Do("spawn TeltelixKiraMonsterMaster monster 0 0 25", "wait 3");
-                Assert.Contains(28.8f, Dealt(game, "TeltelixKiraBody#2", "TeltelixKiraBody#1"));
+                game.Do("spawn TeltelixKiraMonsterMaster monster 0 0 7", "wait 0.6");
+                Assert.Equal(new[] { 28.8f }, Dealt(game, "TeltelixKiraBody#2", "TeltelixKiraBody#1")); // within 8 m it only punches
+                Assert.DoesNotContain("summon", game.Log);
+                CharacterBody monster = CharacterBody.readOnlyInstancesList.First(b => b != game.Kira);
+                TeleportHelper.TeleportBody(monster, new Vector3(0f, 0f, 15f));
+                game.Do("wait 0.5");
+                Assert.True(monster.HasBuff(KiraBuffs.armorBuff) && monster.transform.position.z < 10f); // Bomb Dash at 8-20 m
+                TeleportHelper.TeleportBody(monster, new Vector3(0f, 0f, 15f));
+                game.Do("wait 0.5");
+                Assert.Contains("summon: KiraSheerHeartAttackBody#3 by TeltelixKiraBody#2", game.Log); // dash cooling down
             }
         }
 
         [Fact]
-        public void Mastery_IsGrantedOnMonsoonOnly()
+        public void Mastery_WinOrObliterationAtMonsoonGrantsIt()
         {
             using (var game = new Game())
             {
-                game.Do("end win rainstorm");
+                game.Do("end win rainstorm", "end lose monsoon");
                 Assert.DoesNotContain("granted", game.Log);
-                game.Do("end win monsoon");
+                game.Do("end obliterate monsoon");
                 Assert.Contains("unlockable unlocked: TELTELIX_KIRA_masteryUnlockable", game.Log);
                 Assert.Contains("achievement granted: TELTELIX_KIRA_masteryAchievement", game.Log);
+                game.Host.User.userProfile.achievementsList.Clear(); // forgotten, so a win can grant it again
+                AchievementManager.Install(game.Host.User);
+                game.Do("end win monsoon");
+                Assert.Equal(2, game.Log.Split("achievement granted: TELTELIX_KIRA_masteryAchievement").Length - 1);
             }
         }
     }
