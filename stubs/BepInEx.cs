@@ -20,70 +20,57 @@ namespace BepInEx
     public class BepInDependency : Attribute
     {
         public enum DependencyFlags { HardDependency = 1 }
-        public BepInDependency(string guid, DependencyFlags flags = DependencyFlags.HardDependency) { }
+        public BepInDependency(string guid, DependencyFlags flags) { }
     }
     public class PluginInfo { public BepInPlugin Metadata; public string Location; }
-    // Stand-in: where plugins' config files go; the loader may change it.
-    public static class Paths { public static string ConfigPath = Path.Combine(Directory.GetCurrentDirectory(), "config"); }
+    // Stand-in: where plugins' config files go; the loader sets it.
+    public static class Paths { public static string ConfigPath; }
     public class BaseUnityPlugin : UnityEngine.MonoBehaviour
     {
         ConfigFile config;
         ManualLogSource logger;
         // Stand-in: the loader sets Info before Awake runs.
         public PluginInfo Info { get; set; }
-        BepInPlugin Meta => Info?.Metadata ?? (BepInPlugin)Attribute.GetCustomAttribute(GetType(), typeof(BepInPlugin));
-        public ConfigFile Config => config ??= new ConfigFile(Path.Combine(Paths.ConfigPath, (Meta?.GUID ?? GetType().Name) + ".cfg"), true);
-        public ManualLogSource Logger => logger ??= new ManualLogSource(Meta?.Name ?? GetType().Name);
+        public ConfigFile Config => config ??= new ConfigFile(Path.Combine(Paths.ConfigPath, Info.Metadata.GUID + ".cfg"), true);
+        public ManualLogSource Logger => logger ??= new ManualLogSource(Info.Metadata.Name);
     }
 }
 namespace BepInEx.Logging
 {
-    public class ManualLogSource
+    public class ManualLogSource(string name)
     {
-        public string SourceName;
-        public ManualLogSource(string name) => SourceName = name;
-        public void LogWarning(object data) => Console.WriteLine($"[Warning:{SourceName}] {data}");
-        public void LogError(object data) => Console.WriteLine($"[Error:{SourceName}] {data}");
+        public void LogWarning(object data) => Console.WriteLine($"[Warning:{name}] {data}");
+        public void LogError(object data) => Console.WriteLine($"[Error:{name}] {data}");
     }
 }
 namespace BepInEx.Configuration
 {
-    public class ConfigEntryBase { internal string section, key, description; internal object boxed; }
-    public class ConfigEntry<T> : ConfigEntryBase
-    {
-        internal ConfigFile file;
-        public T Value { get => (T)boxed; set { boxed = value; file.Save(); } }
-    }
-    // Saved as "[Section]" lines, each followed by its "key = value" lines.
+    public class ConfigEntry<T> { public T Value { get; internal set; } }
+    // Saved as "[Section]" lines, each followed by its entries: "# description", then "key = value".
     public class ConfigFile
     {
-        public string ConfigFilePath;
+        readonly string path;
         readonly Dictionary<(string, string), string> read = new();
-        readonly List<ConfigEntryBase> entries = new();
+        readonly List<(string section, string key, string description, object value)> entries = new();
         public ConfigFile(string configPath, bool saveOnInit)
         {
-            ConfigFilePath = configPath;
+            path = configPath;
             string section = "";
             if (File.Exists(configPath))
                 foreach (var line in File.ReadAllLines(configPath).Select(l => l.Trim()).Where(l => !l.StartsWith("#")))
                     if (line.StartsWith("[")) section = line.Trim('[', ']');
                     else if (line.Contains('=')) read[(section, line.Split('=')[0].Trim())] = line.Substring(line.IndexOf('=') + 1).Trim();
         }
-        public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description = null)
+        public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description)
         {
-            if (entries.FirstOrDefault(e => e.section == section && e.key == key) is ConfigEntry<T> old) return old;
-            var entry = new ConfigEntry<T> { file = this, section = section, key = key, description = description, boxed = defaultValue };
+            var entry = new ConfigEntry<T> { Value = defaultValue };
             if (read.TryGetValue((section, key), out var text))
-                try { entry.boxed = (T)TypeDescriptor.GetConverter(typeof(T)).ConvertFromInvariantString(text); } catch (Exception) { }
-            entries.Add(entry);
-            Save();
+                try { entry.Value = (T)TypeDescriptor.GetConverter(typeof(T)).ConvertFromInvariantString(text); } catch (Exception) { }
+            entries.Add((section, key, description, entry.Value));
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
+            File.WriteAllLines(path, entries.GroupBy(e => e.section).SelectMany(g => new[] { $"[{g.Key}]" }
+                .Concat(g.SelectMany(e => new[] { "# " + e.description.Replace('\n', ' '), $"{e.key} = {TypeDescriptor.GetConverter(e.value).ConvertToInvariantString(e.value)}" }))));
             return entry;
-        }
-        public void Save()
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(ConfigFilePath)));
-            File.WriteAllLines(ConfigFilePath, entries.GroupBy(e => e.section).SelectMany(g => new[] { $"[{g.Key}]" }
-                .Concat(g.SelectMany(e => new[] { "# " + e.description?.Replace('\n', ' '), $"{e.key} = {TypeDescriptor.GetConverter(e.boxed).ConvertToInvariantString(e.boxed)}" }))));
         }
     }
 }

@@ -5,7 +5,7 @@ namespace R2API
 {
     public static class PrefabAPI
     {
-        public static GameObject InstantiateClone(GameObject g, string name, bool registerNetwork = true) => World.ClonePrefab(g, name);
+        public static GameObject InstantiateClone(GameObject g, string name, bool registerNetwork) => World.ClonePrefab(g, name);
     }
     public static class DamageAPI
     {
@@ -22,18 +22,13 @@ namespace R2API
     {
         public class StatHookEventArgs { public float armorAdd, moveSpeedReductionMultAdd, damageMultAdd, attackSpeedMultAdd, moveSpeedMultAdd; }
         public static event System.Action<CharacterBody, StatHookEventArgs> GetStatCoefficients;
-        internal static StatHookEventArgs Collect(CharacterBody body)
-        {
-            var a = new StatHookEventArgs();
-            GetStatCoefficients?.Invoke(body, a);
-            return a;
-        }
+        internal static StatHookEventArgs Collect(CharacterBody body) { var a = new StatHookEventArgs(); GetStatCoefficients?.Invoke(body, a); return a; }
     }
 }
 namespace R2API.Utils
 {
     public enum CompatibilityLevel { EveryoneMustHaveMod }
     public enum VersionStrictness { EveryoneNeedSameModVersion }
-    [System.AttributeUsage(System.AttributeTargets.Assembly | System.AttributeTargets.Class)]
+    [System.AttributeUsage(System.AttributeTargets.Class)]
     public class NetworkCompatibility : System.Attribute { public NetworkCompatibility(CompatibilityLevel compatibility, VersionStrictness versionStrictness) { } }
 }

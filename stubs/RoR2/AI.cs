@@ -26,10 +26,9 @@ public class AISkillDriver : MonoBehaviour
 // Runs on the master: picks the first driver whose conditions hold and drives the body's input bank.
 public class BaseAI : MonoBehaviour
 {
-    const float chaseStopDistance = 1.5f;
     public bool fullVision;
     public float aimVectorDampTime, aimVectorMaxSpeed;
-    static float Fraction(CharacterBody b) => b.healthComponent ? b.healthComponent.combinedHealth / Mathf.Max(1f, b.healthComponent.fullHealth) : 1f;
+    static float Fraction(CharacterBody b) => b.healthComponent ? (b.healthComponent.health + b.healthComponent.shield) / Mathf.Max(1f, b.healthComponent.fullHealth) : 1f;
     void FixedUpdate()
     {
         var master = GetComponent<CharacterMaster>();
@@ -43,19 +42,20 @@ public class BaseAI : MonoBehaviour
         {
             if (b == body || !b.healthComponent || !b.healthComponent.alive || TeamComponent.GetObjectTeam(b.gameObject) == team) continue;
             float d = (b.corePosition - body.corePosition).sqrMagnitude;
-            if (d < best) { best = d; enemy = b; }
+            if (d < best) (best, enemy) = (d, b);
         }
         var owner = master.minionOwnership ? master.minionOwnership.ownerMaster : null;
         var leader = owner ? owner.GetBody() : null;
+        var locator = body.skillLocator;
+        GenericSkill[] skills = locator ? new[] { locator.primary, locator.secondary, locator.utility, locator.special } : null;
         AISkillDriver sd = null;
         foreach (var d in GetComponents<AISkillDriver>())
         {
-            target = d.moveTargetType == AISkillDriver.TargetType.CurrentEnemy ? enemy : leader;
-            if (!target) continue;
+            if (!(target = d.moveTargetType == AISkillDriver.TargetType.CurrentEnemy ? enemy : leader)) continue;
             float dist = (target.corePosition - body.corePosition).magnitude, user = Fraction(body), other = Fraction(target);
             if (dist < d.minDistance || dist > d.maxDistance || user < d.minUserHealthFraction || user > d.maxUserHealthFraction
                 || other < d.minTargetHealthFraction || other > d.maxTargetHealthFraction) continue;
-            var skill = body.skillLocator ? body.skillLocator.GetSkill(d.skillSlot) : null;
+            var skill = skills != null && d.skillSlot >= 0 ? skills[(int)d.skillSlot] : null;
             if (d.requireSkillReady && (!skill || !skill.IsReady())) continue;
             sd = d;
             break;
@@ -64,9 +64,9 @@ public class BaseAI : MonoBehaviour
         if (sd)
         {
             var to = target.corePosition - body.corePosition;
-            to = new Vector3(to.x, 0f, to.z);
-            // A chase stops at arm's length, since bodies do not push each other apart.
-            bool near = to.sqrMagnitude < chaseStopDistance * chaseStopDistance;
+            to.y = 0f;
+            // A chase stops at arm's length (1.5 m), since bodies do not push each other apart.
+            bool near = to.sqrMagnitude < 1.5f * 1.5f;
             to = to.normalized;
             move = sd.moveInputScale * (sd.movementType == AISkillDriver.MovementType.ChaseMoveTarget ? (near ? Vector3.zero : to)
                 : sd.movementType == AISkillDriver.MovementType.StrafeMovetarget ? Vector3.Cross(Vector3.up, to) : Vector3.zero);
@@ -74,10 +74,10 @@ public class BaseAI : MonoBehaviour
             else if (sd.aimType == AISkillDriver.AimType.MoveDirection && move != Vector3.zero) bank.aimDirection = move.normalized;
         }
         bank.moveVector = move;
-        bool press = sd && sd.buttonPressType == AISkillDriver.ButtonPressType.Hold;
-        bank.skill1.PushState(press && sd.skillSlot == SkillSlot.Primary);
-        bank.skill2.PushState(press && sd.skillSlot == SkillSlot.Secondary);
-        bank.skill3.PushState(press && sd.skillSlot == SkillSlot.Utility);
-        bank.skill4.PushState(press && sd.skillSlot == SkillSlot.Special);
+        var pressed = sd && sd.buttonPressType == AISkillDriver.ButtonPressType.Hold ? sd.skillSlot : SkillSlot.None;
+        bank.skill1.PushState(pressed == SkillSlot.Primary);
+        bank.skill2.PushState(pressed == SkillSlot.Secondary);
+        bank.skill3.PushState(pressed == SkillSlot.Utility);
+        bank.skill4.PushState(pressed == SkillSlot.Special);
     }
 }

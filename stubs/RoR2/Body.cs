@@ -15,12 +15,10 @@ public class CharacterBody : MonoBehaviour
     public BodyFlags bodyFlags;
     public BodyIndex bodyIndex = BodyIndex.None;
     public bool rootMotionInMainState;
-    public float baseMaxHealth = 100f, levelMaxHealth, baseRegen, levelRegen, baseMoveSpeed = 7f, levelMoveSpeed, baseAcceleration = 80f,
-        baseArmor, levelArmor, baseDamage = 12f, levelDamage, baseAttackSpeed = 1f, levelAttackSpeed, baseCrit = 1f, levelCrit;
-    public int baseJumpCount = 1;
-    public float level = 1f, radius = 1f;
-    public float maxHealth, regen, moveSpeed, armor, damage, attackSpeed, crit;
-    public int maxJumpCount;
+    // Each level past the first adds the per-level values.
+    public float level = 1f, baseMaxHealth = 100f, levelMaxHealth, baseRegen, levelRegen, baseMoveSpeed = 7f, levelMoveSpeed, baseAcceleration = 80f,
+        baseArmor, levelArmor, baseDamage = 12f, levelDamage, baseCrit = 1f, radius = 1f, maxHealth, regen, moveSpeed, armor, damage, attackSpeed, crit;
+    public int baseJumpCount = 1, maxJumpCount;
     public CharacterMaster master;
     readonly Dictionary<BuffDef, int> buffs = new();
     readonly List<(BuffDef def, float left)> timedBuffs = new();
@@ -42,18 +40,15 @@ public class CharacterBody : MonoBehaviour
     void OnDestroy() => instances.Remove(this);
     public void RecalculateStats()
     {
-        float lf = level - 1f, oldMax = maxHealth;
+        float oldMax = maxHealth;
         var a = R2API.RecalculateStatsAPI.Collect(this);
         var inv = inventory;
         int syringes = inv ? inv.GetItemCount(RoR2Content.Items.Syringe.itemIndex) : 0, hooves = inv ? inv.GetItemCount(RoR2Content.Items.Hoof.itemIndex) : 0;
-        maxHealth = baseMaxHealth + levelMaxHealth * lf;
-        regen = baseRegen + levelRegen * lf;
-        armor = baseArmor + levelArmor * lf + a.armorAdd;
-        damage = (baseDamage + levelDamage * lf) * (1f + a.damageMultAdd);
-        attackSpeed = (baseAttackSpeed + levelAttackSpeed * lf) * (1f + a.attackSpeedMultAdd + 0.15f * syringes);
-        moveSpeed = (baseMoveSpeed + levelMoveSpeed * lf) * (1f + a.moveSpeedMultAdd + 0.14f * hooves) / (1f + a.moveSpeedReductionMultAdd);
-        crit = baseCrit + levelCrit * lf;
-        maxJumpCount = baseJumpCount;
+        float up = level - 1f;
+        (maxHealth, regen, armor, damage, crit, maxJumpCount) = (baseMaxHealth + levelMaxHealth * up, baseRegen + levelRegen * up, baseArmor + levelArmor * up + a.armorAdd,
+            (baseDamage + levelDamage * up) * (1f + a.damageMultAdd), baseCrit, baseJumpCount);
+        attackSpeed = 1f + a.attackSpeedMultAdd + 0.15f * syringes;
+        moveSpeed = (baseMoveSpeed + levelMoveSpeed * up) * (1f + a.moveSpeedMultAdd + 0.14f * hooves) / (1f + a.moveSpeedReductionMultAdd);
         var hc = healthComponent;
         if (!hc || !hc.alive) return;
         // a fresh body starts full; a higher max later adds the difference
@@ -63,24 +58,18 @@ public class CharacterBody : MonoBehaviour
     public int GetBuffCount(BuffDef d) => d && buffs.TryGetValue(d, out var n) ? n : 0;
     public bool HasBuff(BuffDef d) => GetBuffCount(d) > 0;
     public IEnumerable<BuffDef> Buffs => new List<BuffDef>(buffs.Keys);
-    public void AddBuff(BuffDef d)
+    void AddBuff(BuffDef d) { buffs[d] = d.canStack ? GetBuffCount(d) + 1 : 1; RecalculateStats(); }
+    void RemoveBuff(BuffDef d)
     {
-        if (d) { buffs[d] = d.canStack ? GetBuffCount(d) + 1 : 1; RecalculateStats(); }
-    }
-    public void RemoveBuff(BuffDef d)
-    {
-        int n = GetBuffCount(d);
-        if (n == 0) return;
-        if (n == 1) buffs.Remove(d); else buffs[d] = n - 1;
+        if (GetBuffCount(d) is var n && n == 1) buffs.Remove(d); else buffs[d] = n - 1;
         RecalculateStats();
     }
     public void AddTimedBuff(BuffDef d, float duration)
     {
         if (!d) return;
         int i = d.canStack ? -1 : timedBuffs.FindIndex(x => x.def == d);
-        if (i >= 0) { timedBuffs[i] = (d, Mathf.Max(timedBuffs[i].left, duration)); return; }
-        timedBuffs.Add((d, duration));
-        AddBuff(d);
+        if (i >= 0) timedBuffs[i] = (d, Mathf.Max(timedBuffs[i].left, duration));
+        else { timedBuffs.Add((d, duration)); AddBuff(d); }
     }
     public void ClearTimedBuffs(BuffDef d)
     {
@@ -101,8 +90,7 @@ public class CharacterBody : MonoBehaviour
             if ((left -= Time.fixedDeltaTime) > 0f) timedBuffs[i] = (d, left);
             else { timedBuffs.RemoveAt(i); RemoveBuff(d); }
         }
-        var hc = healthComponent;
-        if (hc && regen > 0f) hc.Heal(regen * Time.fixedDeltaTime, default, false);
+        if (healthComponent && regen > 0f) healthComponent.Heal(regen * Time.fixedDeltaTime, default, false);
     }
 }
 public class SetStateOnHurt : MonoBehaviour
@@ -110,19 +98,14 @@ public class SetStateOnHurt : MonoBehaviour
     public bool canBeStunned = true, canBeHitStunned = true;
     public void SetStun(float duration)
     {
-        var m = EntityStateMachine.FindByCustomName(gameObject, "Body");
         var h = GetComponent<HealthComponent>();
-        if (m && (!h || h.alive)) m.SetInterruptState(new StunState { stunDuration = duration }, InterruptPriority.Stun);
+        if (!h || h.alive) EntityStateMachine.FindByCustomName(gameObject, "Body")?.SetInterruptState(new StunState { stunDuration = duration }, InterruptPriority.Stun);
     }
 }
 public class CharacterDeathBehavior : MonoBehaviour
 {
     public SerializableEntityStateType deathState;
-    internal void OnDeath()
-    {
-        var m = EntityStateMachine.FindByCustomName(gameObject, "Body");
-        if (m) m.SetInterruptState((EntityState)System.Activator.CreateInstance(deathState.stateType ?? typeof(GenericCharacterDeath)), InterruptPriority.Death);
-    }
+    internal void OnDeath() => EntityStateMachine.FindByCustomName(gameObject, "Body")?.SetInterruptState(EntityStateCatalog.InstantiateState(deathState, typeof(GenericCharacterDeath)), InterruptPriority.Death);
 }
 public class SfxLocator : MonoBehaviour { public string deathSound, barkSound, landingSound, aliveLoopStart, aliveLoopStop; }
 public class FootstepHandler : MonoBehaviour { }
@@ -156,7 +139,6 @@ public class GenericSkill : MonoBehaviour
     public string skillName;
     public SkillFamily _skillFamily;
     public SkillFamily skillFamily => _skillFamily;
-    public SkillDef baseSkill => _skillFamily ? _skillFamily.defaultSkillDef : null;
     public SkillDef skillDef { get; private set; }
     public SkillDef.BaseSkillInstanceData skillInstanceData;
     public int stock, maxStock;
@@ -165,16 +147,14 @@ public class GenericSkill : MonoBehaviour
     CharacterBody body;
     public CharacterBody characterBody => body ? body : body = GetComponent<CharacterBody>();
     public EntityStateMachine stateMachine => machine || !skillDef ? machine : machine = EntityStateMachine.FindByCustomName(gameObject, skillDef.activationStateMachineName);
-    float finalRechargeInterval => skillDef ? Mathf.Max(0f, skillDef.baseRechargeInterval) : 0f;
+    float finalRechargeInterval => Mathf.Max(0f, skillDef.baseRechargeInterval);
     public float cooldownRemaining => stock >= maxStock ? 0f : Mathf.Max(0f, finalRechargeInterval - rechargeStopwatch);
     void Awake()
     {
-        if (!baseSkill) return;
-        skillDef = baseSkill;
-        machine = null;
+        if (!(skillDef = _skillFamily && _skillFamily.variants is { Length: > 0 } v ? v[0].skillDef : null)) return;
+        rechargeStopwatch = 0f;
         maxStock = skillDef.baseMaxStock;
         if (skillDef.fullRestockOnAssign) stock = maxStock;
-        rechargeStopwatch = 0f;
         skillInstanceData = skillDef.OnAssigned(this);
     }
     void FixedUpdate()
@@ -182,19 +162,13 @@ public class GenericSkill : MonoBehaviour
         if (!skillDef) return;
         skillDef.OnFixedUpdate(this);
         if (stock >= maxStock) { rechargeStopwatch = 0f; return; }
-        rechargeStopwatch += Time.fixedDeltaTime;
-        if (rechargeStopwatch < finalRechargeInterval) return;
+        if ((rechargeStopwatch += Time.fixedDeltaTime) < finalRechargeInterval) return;
         rechargeStopwatch -= finalRechargeInterval;
         stock = System.Math.Min(maxStock, stock + skillDef.rechargeStock);
     }
     public bool IsReady() => skillDef && skillDef.IsReady(this);
-    public bool CanExecute() => skillDef && skillDef.CanExecute(this);
-    public bool ExecuteIfReady()
-    {
-        if (!CanExecute()) return false;
-        skillDef.OnExecute(this);
-        return true;
-    }
+    public bool ExecuteIfReady() => skillDef && skillDef.CanExecute(this) && Execute();
+    bool Execute() { skillDef.OnExecute(this); return true; }
     public void DeductStock(int count) => stock = System.Math.Max(0, stock - count);
     public void AddOneStock() => stock = System.Math.Min(maxStock, stock + 1);
 }
@@ -203,7 +177,6 @@ public class SkillLocator : MonoBehaviour
     public struct PassiveSkill { public bool enabled; public string skillNameToken, skillDescriptionToken, keywordToken; public Sprite icon; }
     public GenericSkill primary, secondary, utility, special;
     public PassiveSkill passiveSkill;
-    public GenericSkill GetSkill(SkillSlot slot) => slot == SkillSlot.Primary ? primary : slot == SkillSlot.Secondary ? secondary : slot == SkillSlot.Utility ? utility : slot == SkillSlot.Special ? special : null;
 }
 public class EntityStateMachine : MonoBehaviour
 {
@@ -227,45 +200,30 @@ public class EntityStateMachine : MonoBehaviour
     }
     public static EntityStateMachine FindByCustomName(GameObject gameObject, string customName)
         => System.Array.Find(gameObject.GetComponents<EntityStateMachine>(), m => m.customName == customName);
-    void Start()
-    {
-        if (state == null && nextState == null) SetState(EntityStateCatalog.InstantiateState(initialStateType.stateType != null ? initialStateType : mainStateType));
-    }
+    void Start() { if (state == null && nextState == null) SetState(EntityStateCatalog.InstantiateState(initialStateType.stateType != null ? initialStateType : mainStateType)); }
     void FixedUpdate()
     {
         if (nextState != null) SetState(nextState);
         state?.FixedUpdate();
     }
-    void Update() => state?.Update();
-    void OnDestroy()
-    {
-        var last = state;
-        state = null;
-        last?.OnExit();
-    }
+    void OnDestroy() { var last = state; state = null; last?.OnExit(); }
     // outer is set before OnEnter, so a state may use the body's components before base.OnEnter.
-    public void SetState(EntityState newState)
+    void SetState(EntityState newState)
     {
         var old = state;
         nextState = state = null;
         old?.OnExit();
-        newState.outer = this;
-        state = newState;
+        (state = newState).outer = this;
         newState.OnEnter();
     }
     public void SetNextState(EntityState newState) => nextState = newState;
     public void SetNextStateToMain() => SetNextState(EntityStateCatalog.InstantiateState(mainStateType));
-    public bool HasPendingState() => nextState != null;
-    public bool CanInterruptState(InterruptPriority priority) => (nextState ?? state) == null || (nextState ?? state).GetMinimumInterruptPriority() <= priority;
-    public bool SetInterruptState(EntityState newState, InterruptPriority priority)
-    {
-        if (!CanInterruptState(priority)) return false;
-        SetNextState(newState);
-        return true;
-    }
+    internal bool HasPendingState() => nextState != null;
+    internal bool CanInterruptState(InterruptPriority priority) => (nextState ?? state) is not { } s || s.GetMinimumInterruptPriority() <= priority;
+    public bool SetInterruptState(EntityState newState, InterruptPriority priority) => CanInterruptState(priority) && (nextState = newState) != null;
     public bool IsInMainState() => state != null && state.GetType() == (mainStateType.stateType ?? typeof(Idle));
 }
 public static class EntityStateCatalog
 {
-    public static EntityState InstantiateState(SerializableEntityStateType type) => (EntityState)System.Activator.CreateInstance(type.stateType ?? typeof(Idle));
+    public static EntityState InstantiateState(SerializableEntityStateType type, System.Type fallback = null) => (EntityState)System.Activator.CreateInstance(type.stateType ?? fallback ?? typeof(Idle));
 }

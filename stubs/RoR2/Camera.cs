@@ -8,14 +8,11 @@ public struct CameraState { public Vector3 position; public Quaternion rotation;
 public interface ICameraStateProvider
 {
     void GetCameraState(CameraRigController cameraRigController, ref CameraState cameraState);
-    bool IsUserLookAllowed(CameraRigController cameraRigController);
-    bool IsUserControlAllowed(CameraRigController cameraRigController);
     bool IsHudAllowed(CameraRigController cameraRigController);
 }
 // No renderer: the rig only computes where the camera would be, each Update.
 public class CameraRigController : MonoBehaviour
 {
-    public const float baseFov = 60f;
     static readonly List<CameraRigController> instances = new();
     public static IReadOnlyList<CameraRigController> readOnlyInstancesList => instances;
     public CharacterBody targetBody;
@@ -25,7 +22,7 @@ public class CameraRigController : MonoBehaviour
     public ICameraStateProvider overrideCam { get; private set; }
     void Awake() => instances.Add(this);
     void OnDestroy() => instances.Remove(this);
-    public void SetOverrideCam(ICameraStateProvider provider, float lerpDuration = 1f) => overrideCam = provider;
+    public void SetOverrideCam(ICameraStateProvider provider, float lerpDuration) => overrideCam = provider;
     public bool IsOverrideCam(ICameraStateProvider provider) => overrideCam == provider;
     void Update()
     {
@@ -38,13 +35,12 @@ public class CameraRigController : MonoBehaviour
             // Behind and above the body as its camera params place it, looking where it aims, kicked by recoil.
             var bank = targetBody.GetComponent<InputBankTest>();
             var aim = (bank ? bank.aimDirection : targetBody.transform.forward).normalized;
-            var camParams = targetBody.GetComponent<CameraTargetParams>();
-            currentCameraState.rotation = Quaternion.LookRotation(aim) * Quaternion.Euler(camParams.recoilPitch, camParams.recoilYaw, 0f);
-            currentCameraState.position = targetBody.transform.position + Vector3.up * camParams.pivotVerticalOffset + aim * camParams.cameraDepth;
-            currentCameraState.fov = camParams.fovOverride > 0f ? camParams.fovOverride : baseFov;
+            var p = targetBody.GetComponent<CameraTargetParams>();
+            currentCameraState.rotation = Quaternion.LookRotation(aim) * Quaternion.Euler(p.recoilPitch, p.recoilYaw, 0f);
+            currentCameraState.position = targetBody.transform.position + Vector3.up * p.pivotVerticalOffset + aim * p.cameraDepth;
+            currentCameraState.fov = p.fovOverride > 0f ? p.fovOverride : 60f;
             float settle = Mathf.Exp(-10f * Time.deltaTime);
-            camParams.recoilPitch *= settle;
-            camParams.recoilYaw *= settle;
+            (p.recoilPitch, p.recoilYaw) = (p.recoilPitch * settle, p.recoilYaw * settle);
         }
         if (hud && hud.mainContainer) hud.mainContainer.SetActive(overrideCam == null || overrideCam.IsHudAllowed(this));
     }
@@ -67,23 +63,17 @@ public class UserProfile
 {
     public static event Action<UserProfile, UnlockableDef> onUnlockableGranted;
     public List<string> achievementsList = new();
-    public List<UnlockableDef> unlockables = new();
-    public bool HasAchievement(string achievementName) => achievementsList.Contains(achievementName);
-    public bool HasUnlockable(UnlockableDef unlockableDef) => unlockableDef && unlockables.Contains(unlockableDef);
-    public void AddAchievement(string achievementName)
+    readonly List<UnlockableDef> unlockables = new();
+    internal void GrantUnlockable(UnlockableDef unlockableDef)
     {
-        if (!HasAchievement(achievementName)) achievementsList.Add(achievementName);
-    }
-    public void GrantUnlockable(UnlockableDef unlockableDef)
-    {
-        if (!unlockableDef || HasUnlockable(unlockableDef)) return;
+        if (unlockables.Contains(unlockableDef)) return;
         unlockables.Add(unlockableDef);
         onUnlockableGranted?.Invoke(this, unlockableDef);
     }
 }
 public static class Language
 {
-    static readonly Dictionary<string, string> strings = new Dictionary<string, string> { ["COMMANDO_BODY_NAME"] = "Commando", ["BEETLE_BODY_NAME"] = "Beetle" };
+    static readonly Dictionary<string, string> strings = new() { ["COMMANDO_BODY_NAME"] = "Commando", ["BEETLE_BODY_NAME"] = "Beetle" };
     public static string GetString(string token) => token != null && strings.TryGetValue(token, out var text) ? text : token;
     public static void SetString(string token, string text) => strings[token] = text;
 }

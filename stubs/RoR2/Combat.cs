@@ -6,25 +6,18 @@ public enum TeamIndex { None = -1, Neutral, Player, Monster }
 public class TeamComponent : MonoBehaviour
 {
     public TeamIndex teamIndex;
-    public static TeamIndex GetObjectTeam(GameObject o)
-    {
-        var t = o ? o.GetComponent<TeamComponent>() : null;
-        return t ? t.teamIndex : TeamIndex.None;
-    }
+    public static TeamIndex GetObjectTeam(GameObject o) => o && o.GetComponent<TeamComponent>() is var t && t ? t.teamIndex : TeamIndex.None;
 }
 public struct TeamMask
 {
     int bits;
     public static TeamMask GetEnemyTeams(TeamIndex t) => new TeamMask { bits = ~(1 << (int)t) };
-    public bool HasTeam(TeamIndex t) => t >= 0 && (bits & 1 << (int)t) != 0;
+    internal bool HasTeam(TeamIndex t) => t >= 0 && (bits & 1 << (int)t) != 0;
 }
 public static class FriendlyFireManager
 {
     public static bool ShouldDirectHitProceed(HealthComponent victim, TeamIndex attackerTeam)
-    {
-        var t = TeamComponent.GetObjectTeam(victim ? victim.gameObject : null);
-        return t != attackerTeam || t == TeamIndex.None;
-    }
+        => TeamComponent.GetObjectTeam(victim ? victim.gameObject : null) is var t && (t != attackerTeam || t == TeamIndex.None);
 }
 public interface IOnIncomingDamageServerReceiver { void OnIncomingDamageServer(DamageInfo damageInfo); }
 public struct ProcChainMask { }
@@ -33,10 +26,7 @@ public enum DamageColorIndex { Default }
 public struct DamageTypeCombo
 {
     internal ulong modded; // R2API DamageAPI bits, carried from the attack to its DamageInfo
-    public static DamageTypeCombo GenericPrimary => default;
-    public static DamageTypeCombo GenericSecondary => default;
-    public static DamageTypeCombo GenericUtility => default;
-    public static DamageTypeCombo GenericSpecial => default;
+    public static readonly DamageTypeCombo GenericPrimary, GenericSecondary, GenericUtility, GenericSpecial;
 }
 public class DamageInfo
 {
@@ -55,11 +45,7 @@ public class DamageReport
     public HealthComponent victim;
     public float damageDealt;
     public DamageReport(DamageInfo damageInfo, HealthComponent victim, float damageDealt)
-    {
-        this.damageInfo = damageInfo; this.victim = victim; this.damageDealt = damageDealt;
-        attacker = damageInfo.attacker;
-        victimBody = victim.body;
-    }
+        => (this.damageInfo, this.victim, this.damageDealt, attacker, victimBody) = (damageInfo, victim, damageDealt, damageInfo.attacker, victim.body);
 }
 public static class GlobalEventManager
 {
@@ -73,7 +59,6 @@ public class HealthComponent : MonoBehaviour
     public CharacterBody body => GetComponent<CharacterBody>();
     public bool alive => !dead && (health > 0f || !filled);
     public float fullHealth => body ? body.maxHealth : health;
-    public float combinedHealth => health + shield;
     public float Networkshield { get => shield; set => shield = value; }
     // invincibility, then the victim's receivers, then crit, armor, shield and health
     public void TakeDamage(DamageInfo di)
@@ -92,16 +77,16 @@ public class HealthComponent : MonoBehaviour
         GlobalEventManager.Raise(report, false);
         if (health <= 0f && !dead) Die(report);
     }
-    public float Heal(float amount, ProcChainMask procChainMask, bool nonRegen = true)
+    public float Heal(float amount, ProcChainMask procChainMask, bool nonRegen)
     {
         float before = health;
         if (alive && amount > 0f) health = Mathf.Max(health, Mathf.Min(health + amount, fullHealth));
         return health - before;
     }
-    public void Suicide(GameObject killerOverride = null)
+    public void Suicide()
     {
         if (!alive) return;
-        var di = new DamageInfo { attacker = killerOverride, damage = combinedHealth, position = transform.position };
+        var di = new DamageInfo { damage = health + shield, position = transform.position };
         health = shield = 0f;
         Die(new DamageReport(di, this, di.damage));
     }
@@ -116,10 +101,11 @@ public class HealthComponent : MonoBehaviour
         if (b && b.master && b.master.destroyOnBodyDeath) Destroy(b.master.gameObject);
     }
 }
-public enum AttackerFiltering { Default, NeverHitSelf }
+public enum AttackerFiltering { NeverHitSelf }
+// Neither attack hits its attacker; the stand-in's blast has no falloff.
 public class BlastAttack
 {
-    public enum FalloffModel { None, Linear }
+    public enum FalloffModel { None }
     public GameObject attacker, inflictor;
     public TeamIndex teamIndex;
     public float baseDamage, baseForce, radius, procCoefficient = 1f;
@@ -128,22 +114,17 @@ public class BlastAttack
     public DamageTypeCombo damageType;
     public DamageColorIndex damageColorIndex;
     public AttackerFiltering attackerFiltering;
-    public FalloffModel falloffModel = FalloffModel.Linear;
+    public FalloffModel falloffModel;
     public void Fire()
     {
         var hit = new HashSet<HealthComponent>();
         foreach (var c in Physics.OverlapSphere(position, radius, LayerIndex.entityPrecise.mask, QueryTriggerInteraction.Collide))
-        {
-            var hb = c.GetComponent<HurtBox>();
-            var hc = hb ? hb.healthComponent : null;
-            if (!hc || !hc.alive || hit.Contains(hc)) continue;
-            if (attacker && hc.gameObject == attacker || !FriendlyFireManager.ShouldDirectHitProceed(hc, teamIndex)) continue;
-            hit.Add(hc);
-            var p = c.ClosestPoint(position);
-            float f = falloffModel == FalloffModel.Linear ? Mathf.Clamp01(1f - (p - position).magnitude / radius) : 1f;
-            hc.TakeDamage(new DamageInfo { attacker = attacker, inflictor = inflictor, damage = baseDamage * f, crit = crit, position = p,
-                force = (p - position).normalized * baseForce * f + bonusForce, procCoefficient = procCoefficient, damageType = damageType, damageColorIndex = damageColorIndex });
-        }
+            if (HurtBox.Victim(c, attacker, teamIndex) is var hc && hc && hit.Add(hc))
+            {
+                var p = c.ClosestPoint(position);
+                hc.TakeDamage(new DamageInfo { attacker = attacker, inflictor = inflictor, damage = baseDamage, crit = crit, position = p,
+                    force = (p - position).normalized * baseForce + bonusForce, procCoefficient = procCoefficient, damageType = damageType, damageColorIndex = damageColorIndex });
+            }
     }
 }
 // hits other teams' hurtboxes inside the group's boxes (a box is its transform: position, rotation, lossyScale), each victim once
@@ -159,7 +140,7 @@ public class OverlapAttack
     public DamageColorIndex damageColorIndex;
     public NetworkSoundEventIndex impactSound = NetworkSoundEventIndex.Invalid;
     readonly HashSet<HealthComponent> ignored = new();
-    public bool Fire(List<HurtBox> hitResults = null)
+    public bool Fire()
     {
         bool any = false;
         foreach (var box in hitBoxGroup ? hitBoxGroup.hitBoxes : new HitBox[0])
@@ -167,15 +148,13 @@ public class OverlapAttack
             var t = box.transform;
             foreach (var c in Physics.OverlapSphere(t.position, t.lossyScale.magnitude / 2f, LayerIndex.entityPrecise.mask, QueryTriggerInteraction.Collide))
             {
-                var hb = c.GetComponent<HurtBox>();
-                var hc = hb ? hb.healthComponent : null;
-                if (!hc || !hc.alive || ignored.Contains(hc) || hc.gameObject == attacker || !FriendlyFireManager.ShouldDirectHitProceed(hc, teamIndex)) continue;
+                var hc = HurtBox.Victim(c, attacker, teamIndex);
+                if (!hc || ignored.Contains(hc)) continue;
                 var p = c.ClosestPoint(t.position);
                 var l = t.InverseTransformPoint(p);
                 if (Mathf.Abs(l.x) > 0.5f || Mathf.Abs(l.y) > 0.5f || Mathf.Abs(l.z) > 0.5f) continue;
                 ignored.Add(hc);
                 any = true;
-                hitResults?.Add(hb);
                 var away = attacker ? (hc.transform.position - attacker.transform.position).normalized : Vector3.zero;
                 hc.TakeDamage(new DamageInfo { attacker = attacker, inflictor = inflictor, damage = damage, crit = isCrit, position = p, force = forceVector + away * pushAwayForce,
                     procCoefficient = procCoefficient, damageType = damageType, damageColorIndex = damageColorIndex });
@@ -193,12 +172,14 @@ public class HurtBox : MonoBehaviour
     public HealthComponent healthComponent;
     public HurtBoxGroup hurtBoxGroup;
     public bool isBullseye;
-    public Collider collider => GetComponent<Collider>();
     void Awake()
     {
         gameObject.layer = LayerIndex.entityPrecise.intVal;
         for (var t = transform; t && !healthComponent; t = t.parent) healthComponent = t.GetComponent<HealthComponent>();
     }
+    // The living entity behind a collider's hurtbox that an attacker of the team may hit (never the attacker itself).
+    internal static HealthComponent Victim(Collider c, GameObject attacker, TeamIndex team)
+        => c.GetComponent<HurtBox>() is var hb && hb && hb.healthComponent is var hc && hc && hc.alive && hc.gameObject != attacker && FriendlyFireManager.ShouldDirectHitProceed(hc, team) ? hc : null;
 }
 public class HurtBoxGroup : MonoBehaviour { public HurtBox[] hurtBoxes = new HurtBox[0]; public HurtBox mainHurtBox; }
 // a hurtbox as its entity's networked root plus its index among the root's hurtboxes

@@ -29,11 +29,14 @@ namespace RoR2.ContentManagement
             var packs = new List<ContentPack> { LegacyResourcesAPI.GamePack() };
             collectContentPackProviders?.Invoke(packs.Add);
             List<T> All<T>(Func<ContentPack, IEnumerable<T>> pick) => packs.SelectMany(pick).Where(x => x != null).Distinct().ToList();
-            BodyCatalog.Set(All(p => p.bodyPrefabs));
-            MasterCatalog.Set(All(p => p.masterPrefabs));
-            SurvivorCatalog.Set(All(p => p.survivorDefs));
-            UnlockableCatalog.Set(All(p => p.unlockableDefs));
-            NetworkSoundEventCatalog.SetNetworkSoundEvents(All(p => p.networkSoundEventDefs).ToArray());
+            BodyCatalog.bodies = All(p => p.bodyPrefabs);
+            MasterCatalog.masters = All(p => p.masterPrefabs);
+            SurvivorCatalog.orderedSurvivorDefs = All(p => p.survivorDefs).OrderBy(s => s.desiredSortPosition).ToList();
+            AchievementManager.unlockables = All(p => p.unlockableDefs);
+            EffectManager.sounds = All(p => p.networkSoundEventDefs).ToArray();
+            for (int i = 0; i < BodyCatalog.bodies.Count; i++) BodyCatalog.bodies[i].GetComponent<CharacterBody>().bodyIndex = (BodyIndex)i;
+            for (int i = 0; i < MasterCatalog.masters.Count; i++) MasterCatalog.masters[i].GetComponent<CharacterMaster>().masterIndex = new() { i = i };
+            for (int i = 0; i < EffectManager.sounds.Length; i++) EffectManager.sounds[i].index = (NetworkSoundEventIndex)i;
         }
     }
 }
@@ -56,10 +59,7 @@ namespace RoR2.WwiseUtils
     public class SoundbankLoader : MonoBehaviour
     {
         public string[] soundbankStrings;
-        void Start()
-        {
-            foreach (var bank in soundbankStrings ?? new string[0]) AkSoundEngine.LoadBank(bank);
-        }
+        void Start() => System.Array.ForEach(soundbankStrings ?? new string[0], b => AkSoundEngine.LoadBank(b));
     }
 }
 namespace EntityStates.Commando { public class DodgeState : BaseState { public static float dodgeFOV = 80f; } }

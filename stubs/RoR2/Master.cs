@@ -20,8 +20,7 @@ public class CharacterMaster : MonoBehaviour
     {
         bodyObject = Object.Instantiate(bodyPrefab, position, rotation);
         var body = bodyObject.GetComponent<CharacterBody>();
-        var team = bodyObject.GetComponent<TeamComponent>();
-        if (team) team.teamIndex = teamIndex;
+        if (bodyObject.GetComponent<TeamComponent>() is var team && team) team.teamIndex = teamIndex;
         if (body) { body.master = this; body.RecalculateStats(); }
         return body;
     }
@@ -45,13 +44,9 @@ public class MasterSummon
         if (inventoryToCopy)
         {
             var inv = master.inventory ? master.inventory : master.gameObject.AddComponent<Inventory>();
-            inv.CopyItemsFrom(inventoryToCopy, inventoryItemCopyFilter ?? (i => true));
+            foreach (var (i, n) in inventoryToCopy.stacks) if (inventoryItemCopyFilter?.Invoke(i) ?? true) inv.GiveItem(i, n);
         }
-        if (summoner && summoner.master)
-        {
-            var owner = master.minionOwnership ? master.minionOwnership : master.gameObject.AddComponent<MinionOwnership>();
-            owner.ownerMaster = summoner.master;
-        }
+        if (summoner && summoner.master) (master.minionOwnership ? master.minionOwnership : master.gameObject.AddComponent<MinionOwnership>()).ownerMaster = summoner.master;
         master.SpawnBody(position, rotation);
         return master;
     }
@@ -60,56 +55,41 @@ public enum ItemIndex { None = -1 }
 public enum ItemTag { CannotSteal }
 public class ItemDef : ScriptableObject
 {
-    public ItemTag[] tags = new ItemTag[0];
+    internal ItemTag[] tags;
     public ItemIndex itemIndex = ItemIndex.None;
     public bool ContainsTag(ItemTag t) => System.Array.IndexOf(tags, t) >= 0;
 }
+// Only the items the project and the example's give name.
 public static class ItemCatalog
 {
+    static readonly ItemDef[] all = { Make("ExtraLife"), Make("ExtraLifeVoid"), Make("Syringe"), Make("Hoof"), Make("CaptainDefenseMatrix", ItemTag.CannotSteal) };
     static int count;
-    public static readonly ItemDef[] allItemDefs =
-    {
-        Make("ExtraLife"), Make("ExtraLifeVoid"), Make("Syringe"), Make("Hoof"), Make("CaptainDefenseMatrix", ItemTag.CannotSteal),
-    };
     static ItemDef Make(string name, params ItemTag[] tags)
     {
         var d = ScriptableObject.CreateInstance<ItemDef>();
-        d.name = name; d.tags = tags; d.itemIndex = (ItemIndex)count++;
+        (d.name, d.tags, d.itemIndex) = (name, tags, (ItemIndex)count++);
         return d;
     }
-    public static ItemDef GetItemDef(ItemIndex i) => i >= 0 && (int)i < allItemDefs.Length ? allItemDefs[(int)i] : null;
-    public static ItemIndex FindItemIndex(string name) => System.Array.Find(allItemDefs, d => d.name == name)?.itemIndex ?? ItemIndex.None;
+    public static ItemDef GetItemDef(ItemIndex i) => i >= 0 && (int)i < all.Length ? all[(int)i] : null;
+    public static ItemIndex FindItemIndex(string name) => System.Array.Find(all, d => d.name == name)?.itemIndex ?? ItemIndex.None;
 }
 public static partial class RoR2Content
 {
-    public static class Items
-    {
-        public static ItemDef ExtraLife => ItemCatalog.allItemDefs[0];
-        public static ItemDef Syringe => ItemCatalog.allItemDefs[2];
-        public static ItemDef Hoof => ItemCatalog.allItemDefs[3];
-        public static ItemDef CaptainDefenseMatrix => ItemCatalog.allItemDefs[4];
-    }
+    public static class Items { public static readonly ItemDef ExtraLife = ItemCatalog.GetItemDef(0), Syringe = ItemCatalog.GetItemDef((ItemIndex)2), Hoof = ItemCatalog.GetItemDef((ItemIndex)3), CaptainDefenseMatrix = ItemCatalog.GetItemDef((ItemIndex)4); }
 }
 public static class DLC1Content
 {
-    public static class Items { public static ItemDef ExtraLifeVoid => ItemCatalog.allItemDefs[1]; }
+    public static class Items { public static readonly ItemDef ExtraLifeVoid = ItemCatalog.GetItemDef((ItemIndex)1); }
 }
 public class Inventory : MonoBehaviour
 {
-    public List<ItemIndex> itemAcquisitionOrder { get; } = new();
-    readonly Dictionary<ItemIndex, int> stacks = new();
+    // A dictionary with no removals lists its items in the order they were first given.
+    internal readonly Dictionary<ItemIndex, int> stacks = new();
     public int GetItemCount(ItemIndex i) => stacks.TryGetValue(i, out var n) ? n : 0;
     public void GiveItem(ItemIndex i, int count = 1)
     {
         if (i < 0 || count <= 0) return;
-        if (!stacks.ContainsKey(i)) itemAcquisitionOrder.Add(i);
         stacks[i] = GetItemCount(i) + count;
-        var m = GetComponent<CharacterMaster>();
-        var b = m ? m.GetBody() : null;
-        if (b) b.RecalculateStats();
-    }
-    public void CopyItemsFrom(Inventory other, System.Func<ItemIndex, bool> filter)
-    {
-        foreach (var i in other.itemAcquisitionOrder) if (filter(i)) GiveItem(i, other.GetItemCount(i));
+        if (GetComponent<CharacterMaster>() is var m && m && m.GetBody() is var b && b) b.RecalculateStats();
     }
 }

@@ -11,26 +11,18 @@ public class InputBankTest : MonoBehaviour
         public void PushState(bool newState) => (wasDown, down) = (down, newState);
     }
     public Vector3 moveVector, aimDirection = new(0f, 0f, 1f);
-    public ButtonState skill1, skill2, skill3, skill4, jump;
+    public ButtonState skill1, skill2, skill3, skill4;
     public Vector3 aimOrigin => GetComponent<CharacterBody>() is var body && body ? body.aimOrigin : transform.position;
     // After every step's FixedUpdates a held button is no longer just pressed, whoever pushed it (the host, or an AI each step).
-    void Update()
-    {
-        skill1.wasDown = skill1.down; skill2.wasDown = skill2.down; skill3.wasDown = skill3.down; skill4.wasDown = skill4.down; jump.wasDown = jump.down;
-    }
+    void Update() => (skill1.wasDown, skill2.wasDown, skill3.wasDown, skill4.wasDown) = (skill1.down, skill2.down, skill3.down, skill4.down);
 }
 public class CharacterMotor : MonoBehaviour
 {
-    public const float gravity = -30f;
     public Vector3 velocity, moveDirection;
     public bool disableAirControlUntilCollision;
     public KinematicCharacterMotor Motor;
     public bool isGrounded { get; private set; }
-    void Awake()
-    {
-        if (!Motor) Motor = GetComponent<KinematicCharacterMotor>();
-        isGrounded = transform.position.y <= 0f;
-    }
+    void Awake() => (Motor, isGrounded) = (Motor ? Motor : GetComponent<KinematicCharacterMotor>(), transform.position.y <= 0f);
     // Steers the horizontal velocity toward the wanted move, applies gravity, lands on the ground plane y = 0.
     void FixedUpdate()
     {
@@ -39,12 +31,11 @@ public class CharacterMotor : MonoBehaviour
         if (!disableAirControlUntilCollision || isGrounded)
         {
             float speed = body ? body.moveSpeed : 7f, step = (body && body.baseAcceleration > 0f ? body.baseAcceleration : 80f) * dt;
-            var target = moveDirection * speed;
-            Vector3 horizontal = new(velocity.x, 0f, velocity.z), wanted = new(target.x, 0f, target.z), change = wanted - horizontal;
+            Vector3 horizontal = new(velocity.x, 0f, velocity.z), wanted = new(moveDirection.x * speed, 0f, moveDirection.z * speed), change = wanted - horizontal;
             horizontal = change.magnitude <= step ? wanted : horizontal + change.normalized * step;
             (velocity.x, velocity.z) = (horizontal.x, horizontal.z);
         }
-        if (!isGrounded || velocity.y > 0f) velocity.y += gravity * dt;
+        if (!isGrounded || velocity.y > 0f) velocity.y -= 30f * dt;
         var position = transform.position + velocity * dt;
         if (isGrounded = position.y <= 0f)
         {

@@ -10,9 +10,7 @@ public class ProjectileController : MonoBehaviour
     void Start()
     {
         Util.PlaySound(startSound, gameObject);
-        if (!ghostPrefab) return;
-        var ghost = Object.Instantiate(ghostPrefab, transform.position, transform.rotation).GetComponent<ProjectileGhostController>();
-        if (ghost) ghost.authorityTransform = transform;
+        if (ghostPrefab && Object.Instantiate(ghostPrefab, transform.position, transform.rotation).GetComponent<ProjectileGhostController>() is var ghost && ghost) ghost.authorityTransform = transform;
     }
 }
 public class ProjectileGhostController : MonoBehaviour
@@ -29,7 +27,6 @@ public class ProjectileDamage : MonoBehaviour
     public float damage, force;
     public bool crit;
     public DamageTypeCombo damageType;
-    public DamageColorIndex damageColorIndex;
 }
 public class ProjectileSimple : MonoBehaviour
 {
@@ -54,31 +51,22 @@ public class ProjectileImpactExplosion : MonoBehaviour
     {
         if (done) return;
         var pc = GetComponent<ProjectileController>();
+        var (owner, team) = pc ? (pc.owner, pc.teamIndex) : (null, TeamIndex.None);
         var sphere = GetComponent<SphereCollider>();
         float r = sphere ? sphere.radius * transform.lossyScale.x : 0.5f;
         var pos = transform.position;
         bool enemy = false, world = pos.y <= r;
         foreach (var c in Physics.OverlapSphere(pos, r, LayerIndex.entityPrecise.mask | LayerIndex.world.mask, QueryTriggerInteraction.Collide))
-        {
-            var hb = c.GetComponent<HurtBox>();
-            if (hb) enemy |= hb.healthComponent && hb.healthComponent.alive && (!pc || hb.healthComponent.gameObject != pc.owner)
-                    && FriendlyFireManager.ShouldDirectHitProceed(hb.healthComponent, pc ? pc.teamIndex : TeamIndex.None);
-            else world = true;
-        }
-        if ((age += Time.fixedDeltaTime) >= lifetime || (enemy && destroyOnEnemy) || (world && destroyOnWorld)) Detonate();
-    }
-    void Detonate()
-    {
+            if (!c.GetComponent<HurtBox>()) world = true;
+            else enemy |= HurtBox.Victim(c, owner, team);
+        if ((age += Time.fixedDeltaTime) < lifetime && !(enemy && destroyOnEnemy) && !(world && destroyOnWorld)) return;
         done = true;
-        var pc = GetComponent<ProjectileController>();
         var pd = GetComponent<ProjectileDamage>();
-        var pos = transform.position;
         new BlastAttack
         {
-            attacker = pc ? pc.owner : null, inflictor = gameObject, teamIndex = pc ? pc.teamIndex : TeamIndex.None, position = pos, radius = blastRadius,
+            attacker = owner, inflictor = gameObject, teamIndex = team, position = pos, radius = blastRadius,
             baseDamage = (pd ? pd.damage : 0f) * blastDamageCoefficient, baseForce = pd ? pd.force : 0f, crit = pd && pd.crit,
-            procCoefficient = pc ? pc.procCoefficient : 1f, damageType = pd ? pd.damageType : default,
-            falloffModel = BlastAttack.FalloffModel.None, attackerFiltering = AttackerFiltering.NeverHitSelf
+            procCoefficient = pc ? pc.procCoefficient : 1f, damageType = pd ? pd.damageType : default
         }.Fire();
         if (impactEffect) EffectManager.SpawnEffect(impactEffect, new EffectData { origin = pos, scale = blastRadius }, true);
         Destroy(gameObject);

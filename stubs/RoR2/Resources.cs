@@ -13,8 +13,7 @@ namespace RoR2;
 // The game's own assets, built in code on first load as prefabs (no messages run on them) and cached.
 public static class LegacyResourcesAPI
 {
-    const string Bodies = "Prefabs/CharacterBodies/", Masters = "Prefabs/CharacterMasters/", Grenade = "Prefabs/Projectiles/CommandoGrenadeProjectile";
-    static readonly string[] effects = { "Prefabs/Effects/OmniEffect/OmniExplosionVFX", "Prefabs/Effects/ImpactEffects/HitsparkCommando", "Prefabs/Effects/CommandoSwingEffect" };
+    const string Bodies = "Prefabs/CharacterBodies/", Masters = "Prefabs/CharacterMasters/";
     static readonly Dictionary<string, Object> cache = new();
     public static T Load<T>(string path) where T : Object
     {
@@ -32,28 +31,29 @@ public static class LegacyResourcesAPI
             case Masters + "CommandoMonsterMaster": return Master(name, "CommandoBody");
             case "Prefabs/NetworkedObjects/SurvivorPod": return Prefab(name, typeof(NetworkIdentity));
             case "Prefabs/Crosshair/StandardCrosshair": return Prefab(name);
-            case Grenade: return GrenadePrefab(name);
+            case "Prefabs/Projectiles/CommandoGrenadeProjectile": return GrenadePrefab(name);
         }
         if (path.StartsWith("Prefabs/Effects/")) return Prefab(name, typeof(EffectComponent));
         if (path.StartsWith("BuffDefs/")) return typeof(RoR2Content.Buffs).GetField(name)?.GetValue(null) as BuffDef;
         return path.StartsWith("Shaders/") ? Shader.Find(path) : null;
     }
-    static GameObject Prefab(string name, params Type[] components)
+    static GameObject Prefab(string name, params Type[] components) => Add(new GameObject(name) { isPrefab = true }, components);
+    static GameObject Add(GameObject go, Type[] components)
     {
-        var root = new GameObject(name) { isPrefab = true };
-        foreach (var type in components) root.AddComponent(type);
-        return root;
+        foreach (var type in components) go.AddComponent(type);
+        return go;
     }
-    static GameObject Child(GameObject parent, string name)
+    // A child is parented before its components are added, so none of them sees a message.
+    static GameObject Child(GameObject parent, string name, params Type[] components)
     {
         var child = new GameObject(name);
         child.transform.SetParent(parent.transform, false);
-        return child;
+        return Add(child, components);
     }
     static void Machine(GameObject root, string name, Type main, Type initial)
     {
-        var machine = root.AddComponent<EntityStateMachine>();
-        (machine.customName, machine.mainStateType, machine.initialStateType) = (name, new SerializableEntityStateType(main), new SerializableEntityStateType(initial));
+        var m = root.AddComponent<EntityStateMachine>();
+        (m.customName, m.mainStateType, m.initialStateType) = (name, new(main), new(initial));
     }
     static GameObject Body(string name, string token, float health, float speed, bool beetle)
     {
@@ -65,32 +65,28 @@ public static class LegacyResourcesAPI
         body._defaultCrosshairPrefab = Load<GameObject>("Prefabs/Crosshair/StandardCrosshair");
         if (!beetle) body.preferredPodPrefab = Load<GameObject>("Prefabs/NetworkedObjects/SurvivorPod");
         root.GetComponent<CharacterDirection>().targetTransform = model.transform;
-        var locator = root.GetComponent<SkillLocator>();
         var skills = new[] { "Primary", "Secondary", "Utility", "Special" }.Select(n => { var s = root.AddComponent<GenericSkill>(); s.skillName = n; return s; }).ToArray();
+        var locator = root.GetComponent<SkillLocator>();
         (locator.primary, locator.secondary, locator.utility, locator.special) = (skills[0], skills[1], skills[2], skills[3]);
         Machine(root, "Body", typeof(GenericCharacterMain), typeof(SpawnTeleporterState));
         Machine(root, "Weapon", typeof(Idle), typeof(Idle));
         root.AddComponent<CharacterDeathBehavior>().deathState = new(typeof(GenericCharacterDeath));
-        root.AddComponent<SetStateOnHurt>();
-        root.AddComponent<SfxLocator>();
+        Add(root, new[] { typeof(SetStateOnHurt), typeof(SfxLocator) });
         var modelLocator = root.AddComponent<ModelLocator>();
         modelLocator.modelTransform = modelLocator.modelBaseTransform = model.transform;
         var characterModel = model.AddComponent<CharacterModel>();
         characterModel.body = body;
-        model.AddComponent<ChildLocator>();
-        model.AddComponent<Animator>();
-        var group = model.AddComponent<HurtBoxGroup>();
-        var hurtBoxObject = Child(model, "MainHurtbox");
-        var capsule = hurtBoxObject.AddComponent<CapsuleCollider>();
+        Add(model, new[] { typeof(ChildLocator), typeof(Animator), typeof(HurtBoxGroup) });
+        var group = model.GetComponent<HurtBoxGroup>();
+        var hurtBoxObject = Child(model, "MainHurtbox", typeof(CapsuleCollider), typeof(HurtBox));
+        var capsule = hurtBoxObject.GetComponent<CapsuleCollider>();
         (capsule.center, capsule.radius, capsule.height) = (new Vector3(0f, 1f, 0f), beetle ? 0.8f : 0.5f, 2f);
-        var hurtBox = hurtBoxObject.AddComponent<HurtBox>();
+        var hurtBox = hurtBoxObject.GetComponent<HurtBox>();
         (hurtBox.healthComponent, hurtBox.hurtBoxGroup, hurtBox.isBullseye) = (root.GetComponent<HealthComponent>(), group, true);
         group.hurtBoxes = new[] { group.mainHurtBox = hurtBox };
         if (!beetle) return root;
-        var renderer = Child(model, "BeetleMesh").AddComponent<SkinnedMeshRenderer>();
-        characterModel.baseRendererInfos = new[] { new CharacterModel.RendererInfo { renderer = renderer } };
-        model.AddComponent<FootstepHandler>();
-        model.AddComponent<ModelSkinController>();
+        characterModel.baseRendererInfos = new[] { new CharacterModel.RendererInfo { renderer = Child(model, "BeetleMesh", typeof(SkinnedMeshRenderer)).GetComponent<SkinnedMeshRenderer>() } };
+        Add(model, new[] { typeof(FootstepHandler), typeof(ModelSkinController) });
         return root;
     }
     // A monster master: its AI chases the nearest enemy.
@@ -108,17 +104,10 @@ public static class LegacyResourcesAPI
         root.GetComponent<SphereCollider>().radius = 0.5f;
         root.GetComponent<ProjectileSimple>().desiredForwardSpeed = 40f;
         var explosion = root.GetComponent<ProjectileImpactExplosion>();
-        (explosion.blastRadius, explosion.destroyOnWorld, explosion.impactEffect) = (11f, true, Load<GameObject>(effects[0]));
+        (explosion.blastRadius, explosion.destroyOnWorld, explosion.impactEffect) = (11f, true, Load<GameObject>("Prefabs/Effects/OmniEffect/OmniExplosionVFX"));
         return root;
     }
-    // The game's own content pack.
-    internal static ContentPack GamePack()
-    {
-        var pack = new ContentPack { identifier = "RoR2.BaseContent" };
-        pack.bodyPrefabs.AddRange(new[] { "CommandoBody", "BeetleBody" }.Select(n => Load<GameObject>(Bodies + n)));
-        pack.masterPrefabs.AddRange(new[] { "BeetleMaster", "CommandoMonsterMaster" }.Select(n => Load<GameObject>(Masters + n)));
-        pack.projectilePrefabs.Add(Load<GameObject>(Grenade));
-        pack.effectDefs.AddRange(effects.Select(p => new EffectDef(Load<GameObject>(p))));
-        return pack;
-    }
+    // The game's own content pack: what the catalogs read.
+    internal static ContentPack GamePack() => new() { bodyPrefabs = { Load<GameObject>(Bodies + "CommandoBody"), Load<GameObject>(Bodies + "BeetleBody") },
+        masterPrefabs = { Load<GameObject>(Masters + "BeetleMaster"), Load<GameObject>(Masters + "CommandoMonsterMaster") } };
 }

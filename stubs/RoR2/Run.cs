@@ -6,13 +6,12 @@ using System.Reflection;
 using RoR2.Achievements;
 using UnityEngine;
 namespace RoR2;
-public enum DifficultyIndex { Invalid = -1, Easy, Normal, Hard }
+public enum DifficultyIndex { Easy, Normal, Hard }
 public class DifficultyDef { public float scalingValue; }
-// Drizzle, Rainstorm, Monsoon.
+// Drizzle, Rainstorm, Monsoon: the coefficient is the index plus one.
 public static class DifficultyCatalog
 {
-    static readonly DifficultyDef[] defs = { new DifficultyDef { scalingValue = 1f }, new DifficultyDef { scalingValue = 2f }, new DifficultyDef { scalingValue = 3f } };
-    public static DifficultyDef GetDifficultyDef(DifficultyIndex index) => index >= 0 && (int)index < defs.Length ? defs[(int)index] : null;
+    public static DifficultyDef GetDifficultyDef(DifficultyIndex index) => index >= 0 && index <= DifficultyIndex.Hard ? new DifficultyDef { scalingValue = (int)index + 1f } : null;
 }
 public class GameEndingDef : ScriptableObject { public string cachedName; public bool isWin; }
 public static partial class RoR2Content
@@ -23,8 +22,7 @@ public static partial class RoR2Content
         static GameEndingDef Ending(string name, bool isWin)
         {
             var def = ScriptableObject.CreateInstance<GameEndingDef>();
-            def.name = def.cachedName = name;
-            def.isWin = isWin;
+            (def.name, def.cachedName, def.isWin) = (name, name, isWin);
             return def;
         }
     }
@@ -42,43 +40,36 @@ public class Run : MonoBehaviour
     void OnDestroy() { if (instance == this) instance = null; }
     public void BeginGameOver(GameEndingDef gameEndingDef)
     {
-        if (gameOver) return;
+        if (!gameOver) onClientGameOverGlobal?.Invoke(this, new RunReport { gameEnding = gameEndingDef });
         gameOver = true;
-        onClientGameOverGlobal?.Invoke(this, new RunReport { gameEnding = gameEndingDef });
     }
 }
 [AttributeUsage(AttributeTargets.Class)]
 public class RegisterAchievementAttribute : Attribute
 {
     public readonly string identifier, unlockableRewardIdentifier;
-    public RegisterAchievementAttribute(string identifier, string unlockableRewardIdentifier, string prerequisiteAchievementIdentifier, uint lunarCoinReward, Type serverTrackerType = null)
+    public RegisterAchievementAttribute(string identifier, string unlockableRewardIdentifier, string prerequisiteAchievementIdentifier, uint lunarCoinReward, Type serverTrackerType)
         => (this.identifier, this.unlockableRewardIdentifier) = (identifier, unlockableRewardIdentifier);
 }
 public static class AchievementManager
 {
     public static event Action<string> onAchievementGranted;
     static readonly Dictionary<LocalUser, List<BaseAchievement>> installed = new();
+    internal static List<UnlockableDef> unlockables = new();
     // Every loaded class marked [RegisterAchievement] that the user has not earned yet starts tracking.
     public static void Install(LocalUser user)
     {
-        Uninstall(user);
-        var list = installed[user] = new List<BaseAchievement>();
+        if (installed.Remove(user, out var old)) foreach (var a in old) a.OnUninstall();
+        var list = installed[user] = new();
         foreach (var type in AppDomain.CurrentDomain.GetAssemblies().SelectMany(LoadableTypes))
         {
             var attribute = type.GetCustomAttribute<RegisterAchievementAttribute>();
-            if (attribute == null || type.IsAbstract || !typeof(BaseAchievement).IsAssignableFrom(type)) continue;
-            if (user.userProfile.HasAchievement(attribute.identifier)) continue;
+            if (attribute == null || type.IsAbstract || !typeof(BaseAchievement).IsAssignableFrom(type) || user.userProfile.achievementsList.Contains(attribute.identifier)) continue;
             var achievement = (BaseAchievement)Activator.CreateInstance(type);
             (achievement.localUser, achievement.userProfile, achievement.registration) = (user, user.userProfile, attribute);
             list.Add(achievement);
             achievement.OnInstall();
         }
-    }
-    static void Uninstall(LocalUser user)
-    {
-        if (!installed.TryGetValue(user, out var list)) return;
-        installed.Remove(user);
-        foreach (var achievement in list) achievement.OnUninstall();
     }
     static IEnumerable<Type> LoadableTypes(Assembly assembly)
     {
@@ -88,9 +79,9 @@ public static class AchievementManager
     internal static void Grant(BaseAchievement achievement)
     {
         var id = achievement.registration.identifier;
-        if (achievement.userProfile.HasAchievement(id)) return;
-        achievement.userProfile.AddAchievement(id);
-        var reward = UnlockableCatalog.GetUnlockableDef(achievement.registration.unlockableRewardIdentifier);
+        if (achievement.userProfile.achievementsList.Contains(id)) return;
+        achievement.userProfile.achievementsList.Add(id);
+        var reward = unlockables.Find(u => u.cachedName == achievement.registration.unlockableRewardIdentifier);
         if (reward) achievement.userProfile.GrantUnlockable(reward);
         if (installed.TryGetValue(achievement.localUser, out var list) && list.Remove(achievement)) achievement.OnUninstall();
         onAchievementGranted?.Invoke(id);

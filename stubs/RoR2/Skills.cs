@@ -6,23 +6,18 @@ namespace RoR2.Skills;
 public class SkillDef : ScriptableObject
 {
     public class BaseSkillInstanceData { }
-    public string skillName, skillNameToken, skillDescriptionToken;
+    public string skillName, skillNameToken, skillDescriptionToken, activationStateMachineName;
     public string[] keywordTokens;
     public Sprite icon;
     public SerializableEntityStateType activationState;
-    public string activationStateMachineName;
     public InterruptPriority interruptPriority = InterruptPriority.Any;
     public float baseRechargeInterval = 1f;
     public int baseMaxStock = 1, rechargeStock = 1, requiredStock = 1, stockToConsume = 1;
-    public bool resetCooldownTimerOnUse, fullRestockOnAssign = true, dontAllowPastMaxStocks, mustKeyPress, beginSkillCooldownOnSkillEnd;
-    public bool isCombatSkill = true, canceledFromSprinting, cancelSprintingOnActivation = true, forceSprintDuringState;
+    public bool resetCooldownTimerOnUse, fullRestockOnAssign = true, dontAllowPastMaxStocks, mustKeyPress, beginSkillCooldownOnSkillEnd,
+        isCombatSkill = true, canceledFromSprinting, cancelSprintingOnActivation = true, forceSprintDuringState;
     public virtual BaseSkillInstanceData OnAssigned(GenericSkill skillSlot) => null;
     public virtual bool IsReady(GenericSkill skillSlot) => skillSlot.stock >= requiredStock;
-    public virtual bool CanExecute(GenericSkill skillSlot)
-    {
-        var machine = skillSlot.stateMachine;
-        return IsReady(skillSlot) && machine && !machine.HasPendingState() && machine.CanInterruptState(interruptPriority);
-    }
+    internal bool CanExecute(GenericSkill skillSlot) => IsReady(skillSlot) && skillSlot.stateMachine is var m && m && !m.HasPendingState() && m.CanInterruptState(interruptPriority);
     public virtual EntityState InstantiateNextState(GenericSkill skillSlot)
     {
         var state = EntityStateCatalog.InstantiateState(activationState);
@@ -54,13 +49,12 @@ public class SteppedSkillDef : SkillDef
     {
         base.OnExecute(skillSlot);
         var data = (InstanceData)skillSlot.skillInstanceData;
-        data.step = (data.step + 1) % Math.Max(1, stepCount);
-        data.sinceStateEnd = 0f;
+        (data.step, data.sinceStateEnd) = ((data.step + 1) % Math.Max(1, stepCount), 0f);
     }
     // Past the grace time after the step's state has ended, the combo starts over.
     public override void OnFixedUpdate(GenericSkill skillSlot)
     {
-        if (!(skillSlot.skillInstanceData is InstanceData data)) return;
+        if (skillSlot.skillInstanceData is not InstanceData data) return;
         var machine = skillSlot.stateMachine;
         if (machine && (machine.HasPendingState() || machine.state?.GetType() == activationState.stateType)) data.sinceStateEnd = 0f;
         else if ((data.sinceStateEnd += Time.fixedDeltaTime) > stepGraceDuration) data.step = 0;
@@ -70,5 +64,4 @@ public class SkillFamily : ScriptableObject
 {
     public struct Variant { public SkillDef skillDef; public UnlockableDef unlockableDef; }
     public Variant[] variants = new Variant[0];
-    public SkillDef defaultSkillDef => variants != null && variants.Length > 0 ? variants[0].skillDef : null;
 }

@@ -4,7 +4,7 @@ using RoR2;
 using UnityEngine;
 using UnityEngine.Networking;
 namespace EntityStates;
-public enum InterruptPriority { Any, Skill, PrioritySkill, Pain, Stun, Frozen, Vehicle, Death }
+public enum InterruptPriority { Any, Skill, PrioritySkill, Stun, Frozen, Death }
 public struct SerializableEntityStateType
 {
     public Type stateType;
@@ -13,7 +13,7 @@ public struct SerializableEntityStateType
 public class EntityState
 {
     public EntityStateMachine outer;
-    public float fixedAge, age;
+    public float fixedAge;
     public GameObject gameObject => outer is null ? null : outer.gameObject;
     public Transform transform => outer is null ? null : outer.transform;
     public bool isAuthority => true;
@@ -25,12 +25,11 @@ public class EntityState
     public CharacterDirection characterDirection => Common<CharacterDirection>();
     public CameraTargetParams cameraTargetParams => Common<CameraTargetParams>();
     public SkillLocator skillLocator => Common<SkillLocator>();
-    T Common<T>() where T : Component => outer is null ? null : outer.Common<T>();
+    T Common<T>() where T : Component => outer?.Common<T>();
     public T GetComponent<T>() where T : Component => outer ? outer.GetComponent<T>() : null;
     public virtual void OnEnter() { }
     public virtual void OnExit() { }
     public virtual void FixedUpdate() => fixedAge += Time.fixedDeltaTime;
-    public virtual void Update() => age += Time.deltaTime;
     public virtual void OnSerialize(NetworkWriter writer) { }
     public virtual void OnDeserialize(NetworkReader reader) { }
     public virtual InterruptPriority GetMinimumInterruptPriority() => InterruptPriority.Any;
@@ -40,30 +39,25 @@ public class EntityState
     protected Animator GetModelAnimator() => modelLocator && modelLocator.modelTransform ? modelLocator.modelTransform.GetComponent<Animator>() : null;
     protected void PlayAnimation(string layerName, string stateName, string playbackRateParam, float duration, float transitionTime)
     {
-        var animator = GetModelAnimator();
-        if (animator) animator.Play(stateName);
+        if (GetModelAnimator() is var animator && animator) animator.Play(stateName);
     }
     protected void PlayCrossfade(string layerName, string stateName, string playbackRateParam, float duration, float crossfadeDuration)
         => PlayAnimation(layerName, stateName, playbackRateParam, duration, crossfadeDuration);
-    protected void StopMoving()
-    {
-        if (characterMotor) characterMotor.moveDirection = Vector3.zero;
-    }
+    protected void StopMoving() { if (characterMotor) characterMotor.moveDirection = Vector3.zero; }
 }
 public class BaseState : EntityState
 {
     protected float attackSpeedStat = 1f, damageStat, moveSpeedStat;
     public override void OnEnter()
     {
-        var body = characterBody;
-        if (body) (attackSpeedStat, damageStat, moveSpeedStat) = (body.attackSpeed, body.damage, body.moveSpeed);
+        if (characterBody is var b && b) (attackSpeedStat, damageStat, moveSpeedStat) = (b.attackSpeed, b.damage, b.moveSpeed);
     }
     protected bool RollCrit() => characterBody && characterBody.RollCrit();
     protected void AddRecoil(float verticalMin, float verticalMax, float horizontalMin, float horizontalMax)
     {
         if (cameraTargetParams) cameraTargetParams.AddRecoil(verticalMin, verticalMax, horizontalMin, horizontalMax);
     }
-    protected void StartAimMode(float duration = 2f, bool snap = false)
+    protected void StartAimMode(float duration, bool snap)
     {
         if (!inputBank || !characterDirection) return;
         var aim = inputBank.aimDirection;
@@ -73,20 +67,15 @@ public class BaseState : EntityState
 }
 public class BaseSkillState : BaseState { public GenericSkill activatorSkillSlot; }
 public class Idle : EntityState { }
-// Moves and jumps from the input bank, and fires the four skills from its buttons.
+// Moves from the input bank, and fires the four skills from its buttons.
 public class GenericCharacterMain : BaseState
 {
-    public static float jumpSpeed = 16f;
     public override void FixedUpdate()
     {
         base.FixedUpdate();
         var bank = inputBank;
         if (!bank) return;
-        if (characterMotor)
-        {
-            characterMotor.moveDirection = bank.moveVector;
-            if (bank.jump.justPressed && characterMotor.isGrounded) characterMotor.velocity.y = jumpSpeed;
-        }
+        if (characterMotor) characterMotor.moveDirection = bank.moveVector;
         if (characterDirection) characterDirection.moveVector = bank.moveVector;
         if (!skillLocator) return;
         Fire(skillLocator.primary, bank.skill1);
@@ -102,11 +91,10 @@ public class GenericCharacterMain : BaseState
 }
 public class SpawnTeleporterState : BaseState
 {
-    public static float duration = 0.2f;
     public override void FixedUpdate()
     {
         base.FixedUpdate();
-        if (fixedAge >= duration) outer.SetNextStateToMain();
+        if (fixedAge >= 0.2f) outer.SetNextStateToMain();
     }
     public override InterruptPriority GetMinimumInterruptPriority() => InterruptPriority.Death;
 }

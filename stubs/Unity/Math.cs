@@ -5,18 +5,13 @@ public struct Vector2
 {
     public float x, y;
     public Vector2(float x, float y) => (this.x, this.y) = (x, y);
-    public static Vector2 zero => new(0, 0);
-    public static Vector2 one => new(1, 1);
+    public static readonly Vector2 zero = new(0, 0), one = new(1, 1);
 }
 public struct Vector3
 {
     public float x, y, z;
     public Vector3(float x, float y, float z) => (this.x, this.y, this.z) = (x, y, z);
-    public static Vector3 zero => new(0, 0, 0);
-    public static Vector3 one => new(1, 1, 1);
-    public static Vector3 up => new(0, 1, 0);
-    public static Vector3 forward => new(0, 0, 1);
-    public static Vector3 right => new(1, 0, 0);
+    public static readonly Vector3 zero = new(0, 0, 0), one = new(1, 1, 1), up = new(0, 1, 0), forward = new(0, 0, 1);
     public float sqrMagnitude => x * x + y * y + z * z;
     public float magnitude => Mathf.Sqrt(sqrMagnitude);
     public Vector3 normalized => magnitude > 1e-5f ? this / magnitude : zero;
@@ -34,18 +29,16 @@ public struct Vector3
     public static Vector3 operator /(Vector3 a, float f) => new(a.x / f, a.y / f, a.z / f);
     public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-10f;
     public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
-    public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
 }
 public struct Quaternion
 {
     public float x, y, z, w;
     public Quaternion(float x, float y, float z, float w) => (this.x, this.y, this.z, this.w) = (x, y, z, w);
-    public static Quaternion identity => new(0, 0, 0, 1);
+    public static readonly Quaternion identity = new(0, 0, 0, 1);
     public static Quaternion AngleAxis(float angle, Vector3 axis)
-        { axis = axis.normalized * Mathf.Sin(angle * Mathf.Deg2Rad / 2); return new(axis.x, axis.y, axis.z, Mathf.Cos(angle * Mathf.Deg2Rad / 2)); }
+        { float h = angle * ((float)Math.PI / 180f) / 2; axis = axis.normalized * Mathf.Sin(h); return new(axis.x, axis.y, axis.z, Mathf.Cos(h)); }
     // Turns about z, then x, then y.
-    public static Quaternion Euler(float x, float y, float z) => AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
-    public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
+    public static Quaternion Euler(float x, float y, float z) => AngleAxis(y, Vector3.up) * AngleAxis(x, new(1, 0, 0)) * AngleAxis(z, Vector3.forward);
     public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
     // The rotation whose basis is (r, u, f), built from its matrix.
     public static Quaternion LookRotation(Vector3 forward, Vector3 up)
@@ -53,7 +46,7 @@ public struct Quaternion
         var f = forward.normalized;
         if (f == Vector3.zero) return identity;
         var r = Vector3.Cross(up, f).normalized;
-        if (r == Vector3.zero) r = Vector3.Cross(Mathf.Abs(f.y) < 0.9f ? Vector3.up : Vector3.forward, f).normalized;
+        if (r == Vector3.zero) r = Vector3.Cross(Math.Abs(f.y) < 0.9f ? Vector3.up : Vector3.forward, f).normalized;
         var u = Vector3.Cross(f, r);
         float t = r.x + u.y + f.z, s;
         if (t > 0) { s = Mathf.Sqrt(t + 1) * 2; return new((u.z - f.y) / s, (f.x - r.z) / s, (r.y - u.x) / s, s / 4); }
@@ -71,7 +64,6 @@ public struct Quaternion
 }
 public static class Mathf
 {
-    public const float Deg2Rad = (float)Math.PI / 180f, Rad2Deg = 180f / (float)Math.PI, Infinity = float.PositiveInfinity;
     public static float Abs(float f) => Math.Abs(f);
     public static float Sqrt(float f) => (float)Math.Sqrt(f);
     public static float Sin(float f) => (float)Math.Sin(f);
@@ -92,9 +84,7 @@ public struct Color
 {
     public float r, g, b, a;
     public Color(float r, float g, float b, float a = 1f) => (this.r, this.g, this.b, this.a) = (r, g, b, a);
-    public static Color white => new(1, 1, 1);
-    public static Color black => new(0, 0, 0);
-    public static Color clear => new(0, 0, 0, 0);
+    public static readonly Color white = new(1, 1, 1), black = new(0, 0, 0), clear = new(0, 0, 0, 0);
     public override string ToString() => $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
 }
 public struct Rect { public float x, y, width, height; public Rect(float x, float y, float width, float height) => (this.x, this.y, this.width, this.height) = (x, y, width, height); }

@@ -9,7 +9,6 @@ public static class NetworkServer
     public static bool active = true;
     internal static readonly Dictionary<uint, NetworkIdentity> objects = new();
     internal static uint next;
-    public static GameObject FindLocalObject(uint id) => objects.TryGetValue(id, out var n) && n ? n.gameObject : null;
 }
 public class NetworkIdentity : MonoBehaviour
 {
@@ -28,12 +27,10 @@ public class NetworkWriter
 {
     internal readonly List<byte> bytes = new();
     public void Write(bool v) => bytes.Add(v ? (byte)1 : (byte)0);
-    public void Write(uint v) => bytes.AddRange(BitConverter.GetBytes(v));
-    public void Write(float v) => bytes.AddRange(BitConverter.GetBytes(v));
-    public void Write(Vector3 v) { Write(v.x); Write(v.y); Write(v.z); }
+    public void Write(Vector3 v) { foreach (var f in new[] { v.x, v.y, v.z }) bytes.AddRange(BitConverter.GetBytes(f)); }
     // Its own overload, or a GameObject would bind to Write(bool) through the implicit bool. Writes its netId (0: none).
-    public void Write(GameObject g) => Write(g && g.GetComponent<NetworkIdentity>() is NetworkIdentity n ? n.netId : 0u);
-    public void WritePackedUInt32(uint v) => Write(v);
+    public void Write(GameObject g) => WritePackedUInt32(g && g.GetComponent<NetworkIdentity>() is NetworkIdentity n ? n.netId : 0u);
+    public void WritePackedUInt32(uint v) => bytes.AddRange(BitConverter.GetBytes(v));
 }
 public class NetworkReader
 {
@@ -41,9 +38,8 @@ public class NetworkReader
     int pos;
     public NetworkReader(NetworkWriter writer) => bytes = writer.bytes.ToArray();
     public bool ReadBoolean() => bytes[pos++] != 0;
-    public uint ReadUInt32() { pos += 4; return BitConverter.ToUInt32(bytes, pos - 4); }
-    public float ReadSingle() { pos += 4; return BitConverter.ToSingle(bytes, pos - 4); }
-    public Vector3 ReadVector3() => new(ReadSingle(), ReadSingle(), ReadSingle());
-    public GameObject ReadGameObject() => NetworkServer.FindLocalObject(ReadUInt32());
-    public uint ReadPackedUInt32() => ReadUInt32();
+    float F() { pos += 4; return BitConverter.ToSingle(bytes, pos - 4); }
+    public Vector3 ReadVector3() => new(F(), F(), F());
+    public GameObject ReadGameObject() => NetworkServer.objects.TryGetValue(ReadPackedUInt32(), out var n) && n ? n.gameObject : null;
+    public uint ReadPackedUInt32() { pos += 4; return BitConverter.ToUInt32(bytes, pos - 4); }
 }

@@ -10,20 +10,19 @@ namespace UnityEngine.AddressableAssets
 }
 namespace UnityEngine.UI
 {
-    [RequireComponent(typeof(RectTransform))]
     public class Graphic : Behaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
+        public bool raycastTarget;
         public RectTransform rectTransform => transform as RectTransform;
     }
     public class Image : Graphic { }
-    public class RawImage : Graphic { public Texture texture; public Rect uvRect = new(0, 0, 1, 1); }
-    public class CanvasScaler : Behaviour { public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize } public ScaleMode uiScaleMode; }
+    public class RawImage : Graphic { public Texture texture; public Rect uvRect; }
+    public class CanvasScaler : Behaviour { public enum ScaleMode { ScaleWithScreenSize } public ScaleMode uiScaleMode; }
 }
 namespace TMPro
 {
-    public enum TextAlignmentOptions { TopLeft, Center }
+    public enum TextAlignmentOptions { Center }
     public class TMP_FontAsset : ScriptableObject { }
     public class TextMeshProUGUI : UnityEngine.UI.Graphic
     {
@@ -32,20 +31,20 @@ namespace TMPro
         public Material fontSharedMaterial;
         public TextAlignmentOptions alignment;
         public bool enableAutoSizing;
-        public float fontSizeMin = 18f, fontSizeMax = 72f;
+        public float fontSizeMin, fontSizeMax;
         public float alpha { get => color.a; set => color.a = value; }
     }
 }
 namespace KinematicCharacterController
 {
     // The body's own motor leaves the ground by its upward velocity.
-    public class KinematicCharacterMotor : MonoBehaviour { public void ForceUnground(float time = 0.1f) { } }
+    public class KinematicCharacterMotor : MonoBehaviour { public void ForceUnground(float time) { } }
 }
 public class AkGameObj : MonoBehaviour { }
 // Stand-in sound engine: records what is posted.
 public static class AkSoundEngine
 {
     public static List<string> posted = new();
-    public static uint PostEvent(string eventName, GameObject gameObject) { posted.Add(eventName); return (uint)posted.Count; }
+    public static void PostEvent(string eventName, GameObject gameObject) => posted.Add(eventName);
     public static void LoadBank(string path) { }
 }
