@@ -36,12 +36,9 @@ namespace JJBAMod.Modules
             return buffDef;
         }
 
-        // One def per event name: asking again for a registered event gives the same def.
         public static NetworkSoundEventDef CreateAndAddNetworkSoundEventDef(string eventName)
         {
-            NetworkSoundEventDef soundDef = pack.networkSoundEventDefs.Find(def => def.eventName == eventName);
-            if (soundDef) return soundDef;
-            soundDef = ScriptableObject.CreateInstance<NetworkSoundEventDef>();
+            NetworkSoundEventDef soundDef = ScriptableObject.CreateInstance<NetworkSoundEventDef>();
             soundDef.name = eventName;
             soundDef.eventName = eventName;
             pack.networkSoundEventDefs.Add(soundDef);
