@@ -20,6 +20,9 @@ namespace JJBAMod.Survivors.Kira
             baseAI.aimVectorDampTime = 0.1f;
             baseAI.aimVectorMaxSpeed = 360f;
 
+            // First Bomb's driver is added ahead of the primary's, which needs no ready skill and
+            // would otherwise take every enemy within 8 m.
+            AISkillDriver bombDriver = master.AddComponent<AISkillDriver>();
             AISkillDriver primaryDriver = master.AddComponent<AISkillDriver>();
             primaryDriver.customName = "Use Primary Swing";
             primaryDriver.skillSlot = SkillSlot.Primary;
@@ -32,8 +35,8 @@ namespace JJBAMod.Survivors.Kira
             primaryDriver.minTargetHealthFraction = float.NegativeInfinity;
             primaryDriver.maxTargetHealthFraction = float.PositiveInfinity;
             primaryDriver.minDistance = 0f;
-            // Primary does not wait for a ready skill, so any enemy within 8 m selects it before
-            // the drivers below are tried.
+            // Primary does not wait for a ready skill, so any enemy within 8 m selects it while
+            // First Bomb is not ready, before the drivers below are tried.
             primaryDriver.maxDistance = 8f;
             primaryDriver.selectionRequiresTargetLoS = false;
             primaryDriver.selectionRequiresOnGround = false;
@@ -57,7 +60,6 @@ namespace JJBAMod.Survivors.Kira
             primaryDriver.noRepeat = false;
             primaryDriver.nextHighPriorityOverride = null;
 
-            AISkillDriver bombDriver = master.AddComponent<AISkillDriver>();
             bombDriver.customName = "Use Secondary First Bomb";
             bombDriver.skillSlot = SkillSlot.Secondary;
             bombDriver.requireSkillReady = true;

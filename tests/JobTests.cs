@@ -184,12 +184,17 @@ namespace Tests
         }
 
         [Fact]
-        public void MonsterKira_DashesSummonsAndPunches()
+        public void MonsterKira_BombsPunchesDashesAndSummons()
         {
             using (var game = new Game())
             {
-                game.Do("spawn TeltelixKiraMonsterMaster monster 0 0 7", "wait 0.6");
-                Assert.Equal(new[] { 28.8f }, Dealt(game, "TeltelixKiraBody#2", "TeltelixKiraBody#1")); // within 8 m it only punches
+                game.Kira.baseMaxHealth = 1000f; // lives through the touch, the blast and the punches
+                game.Kira.RecalculateStats();
+                game.Do("spawn TeltelixKiraMonsterMaster monster 0 0 7", "wait 1.2");
+                float[] dealt = Dealt(game, "TeltelixKiraBody#2", "TeltelixKiraBody#1");
+                Assert.Equal(18f, dealt[0]); // within 8 m First Bomb's touch comes first
+                Assert.Contains(108f, dealt); // then it detonates
+                Assert.Contains(28.8f, dealt); // and punches while First Bomb cools down
                 Assert.DoesNotContain("summon", game.Log);
                 CharacterBody monster = CharacterBody.readOnlyInstancesList.First(b => b != game.Kira);
                 TeleportHelper.TeleportBody(monster, new Vector3(0f, 0f, 15f));

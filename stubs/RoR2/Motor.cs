@@ -6,15 +6,13 @@ public class InputBankTest : MonoBehaviour
 {
     public struct ButtonState
     {
-        public bool down, wasDown;
-        public bool justPressed => down && !wasDown;
-        public void PushState(bool newState) => (wasDown, down) = (down, newState);
+        public bool down, hasPressBeenClaimed;
+        // A press is claimed by the skill it fires, and freed when the button is let go.
+        public void PushState(bool newState) => (down, hasPressBeenClaimed) = (newState, hasPressBeenClaimed && newState);
     }
     public Vector3 moveVector, aimDirection = new(0f, 0f, 1f);
     public ButtonState skill1, skill2, skill3, skill4;
     public Vector3 aimOrigin => GetComponent<CharacterBody>() is var body && body ? body.aimOrigin : transform.position;
-    // After every step's FixedUpdates a held button is no longer just pressed, whoever pushed it (the host, or an AI each step).
-    void Update() => (skill1.wasDown, skill2.wasDown, skill3.wasDown, skill4.wasDown) = (skill1.down, skill2.down, skill3.down, skill4.down);
 }
 public class CharacterMotor : MonoBehaviour
 {

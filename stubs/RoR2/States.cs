@@ -78,14 +78,16 @@ public class GenericCharacterMain : BaseState
         if (characterMotor) characterMotor.moveDirection = bank.moveVector;
         if (characterDirection) characterDirection.moveVector = bank.moveVector;
         if (!skillLocator) return;
-        Fire(skillLocator.primary, bank.skill1);
-        Fire(skillLocator.secondary, bank.skill2);
-        Fire(skillLocator.utility, bank.skill3);
-        Fire(skillLocator.special, bank.skill4);
+        Fire(skillLocator.primary, ref bank.skill1);
+        Fire(skillLocator.secondary, ref bank.skill2);
+        Fire(skillLocator.utility, ref bank.skill3);
+        Fire(skillLocator.special, ref bank.skill4);
     }
-    static void Fire(GenericSkill skill, InputBankTest.ButtonState button)
+    // A skill that must be key-pressed fires once a press, as soon as it can; others fire while the button is down.
+    static void Fire(GenericSkill skill, ref InputBankTest.ButtonState button)
     {
-        if (skill && skill.skillDef && (skill.skillDef.mustKeyPress ? button.justPressed : button.down)) skill.ExecuteIfReady();
+        if (skill && skill.skillDef && button.down && !(skill.skillDef.mustKeyPress && button.hasPressBeenClaimed) && skill.ExecuteIfReady())
+            button.hasPressBeenClaimed = true;
     }
     public override void OnExit() => StopMoving();
 }
