@@ -213,10 +213,11 @@ namespace JJBAMod.Modules.Stands
         public void GetCameraState(CameraRigController cameraRigController, ref CameraState cameraState)
         {
             float t = age;
-            foreach (Shot shot in shots)
+            for (int i = 0; i < shots.Length; i++)
             {
+                Shot shot = shots[i];
                 // The last shot holds until the cinematic ends.
-                if (t > shot.duration && shot.segment != shots[shots.Length - 1].segment)
+                if (t > shot.duration && i != shots.Length - 1)
                 {
                     t -= shot.duration;
                     continue;
