@@ -77,10 +77,11 @@ public class BaseAI : MonoBehaviour
         var pressed = sd && sd.buttonPressType == AISkillDriver.ButtonPressType.Hold ? sd.skillSlot : SkillSlot.None;
         // A skill that fires once a key press is let go while its state machine is busy, so a driver that stays selected
         // presses it again once the machine is back in its main state.
-        bool Press(SkillSlot slot) => pressed == slot && !(skills[(int)slot].skillDef.mustKeyPress && !skills[(int)slot].stateMachine.IsInMainState());
-        bank.skill1.PushState(Press(SkillSlot.Primary));
-        bank.skill2.PushState(Press(SkillSlot.Secondary));
-        bank.skill3.PushState(Press(SkillSlot.Utility));
-        bank.skill4.PushState(Press(SkillSlot.Special));
+        var held = pressed != SkillSlot.None ? skills?[(int)pressed] : null;
+        if (held && held.skillDef.mustKeyPress && !held.stateMachine.IsInMainState()) pressed = SkillSlot.None;
+        bank.skill1.PushState(pressed == SkillSlot.Primary);
+        bank.skill2.PushState(pressed == SkillSlot.Secondary);
+        bank.skill3.PushState(pressed == SkillSlot.Utility);
+        bank.skill4.PushState(pressed == SkillSlot.Special);
     }
 }
