@@ -23,7 +23,7 @@ namespace JJBAMod.Survivors.Kira.SkillStates
 
         public static string dodgeSoundString = "Play_Kira_BombDash";
 
-        public static float dodgeFOV = global::EntityStates.Commando.DodgeState.dodgeFOV;
+        public static float dodgeFOV = DodgeState.dodgeFOV;
 
         private float dashSpeed;
         private Vector3 forwardDirection;
@@ -50,10 +50,10 @@ namespace JJBAMod.Survivors.Kira.SkillStates
                 this.characterMotor.velocity = forwardDirection * dashSpeed;
             }
 
-            Vector3 b = this.characterMotor ? this.characterMotor.velocity : Vector3.zero;
+            Vector3 startVelocity = this.characterMotor ? this.characterMotor.velocity : Vector3.zero;
             // Puts the previous position one velocity step behind, so the first FixedUpdate sees
             // nonzero motion along the dash.
-            this.previousPosition = this.transform.position - b;
+            this.previousPosition = this.transform.position - startVelocity;
 
             PlayAnimation("FullBody, Override", "Roll", "Roll.playbackRate", duration, 0f);
             Util.PlaySound(dodgeSoundString, this.gameObject);
@@ -136,16 +136,16 @@ namespace JJBAMod.Survivors.Kira.SkillStates
 
             // Actual movement direction since last tick; a zero vector means the body did not move
             // and velocity is left alone.
-            Vector3 vector = (this.transform.position - this.previousPosition).normalized;
-            if (this.characterMotor && this.characterDirection && vector != Vector3.zero)
+            Vector3 moveDirection = (this.transform.position - this.previousPosition).normalized;
+            if (this.characterMotor && this.characterDirection && moveDirection != Vector3.zero)
             {
-                Vector3 vector2 = vector * this.dashSpeed;
+                Vector3 dashVelocity = moveDirection * this.dashSpeed;
                 // Keeps only the component along the dash direction, clamped at zero, so a
                 // collision that pushes the body back cannot reverse the dash.
-                float d = Mathf.Max(Vector3.Dot(vector2, this.forwardDirection), 0f);
-                vector2 = this.forwardDirection * d;
-                vector2.y = 0f;
-                this.characterMotor.velocity = vector2;
+                float forwardSpeed = Mathf.Max(Vector3.Dot(dashVelocity, this.forwardDirection), 0f);
+                dashVelocity = this.forwardDirection * forwardSpeed;
+                dashVelocity.y = 0f;
+                this.characterMotor.velocity = dashVelocity;
             }
             // Updated every tick, even when velocity was not set, so the next direction uses one
             // tick of motion.
