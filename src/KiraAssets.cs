@@ -222,44 +222,44 @@ namespace JJBAMod.Survivors.Kira
                 animator.cullingMode = UnityEngine.AnimatorCullingMode.AlwaysAnimate;
             }
 
-            GameObject duplicatePrefab = _assetBundle.LoadAsset<GameObject>("KiraSheerHeartAttackGhost");
-            if (!duplicatePrefab)
+            GameObject ghostPrefab = _assetBundle.LoadAsset<GameObject>("KiraSheerHeartAttackGhost");
+            if (!ghostPrefab)
             {
-                duplicatePrefab = _assetBundle.LoadAsset<GameObject>("HenryBombGhost");
+                ghostPrefab = _assetBundle.LoadAsset<GameObject>("HenryBombGhost");
             }
             CharacterModel beetleCharModel = beetleModel.GetComponent<CharacterModel>();
-            if (duplicatePrefab)
+            if (ghostPrefab)
             {
-                GameObject duplicateModel = Object.Instantiate(duplicatePrefab, beetleModel);
-                duplicateModel.name = "SheerHeartAttackModel";
-                duplicateModel.transform.localPosition = new Vector3(0f, 0.6f, 0f);
-                duplicateModel.transform.localRotation = Quaternion.identity;
+                GameObject ghostModel = Object.Instantiate(ghostPrefab, beetleModel);
+                ghostModel.name = "SheerHeartAttackModel";
+                ghostModel.transform.localPosition = new Vector3(0f, 0.6f, 0f);
+                ghostModel.transform.localRotation = Quaternion.identity;
                 // A scale of 5 under the 0.6-scaled model leaves the ghost at 3 times the model's
                 // original scale.
-                duplicateModel.transform.localScale = Vector3.one * 5f;
-                foreach (ProjectileGhostController ghostController in duplicateModel.GetComponentsInChildren<ProjectileGhostController>(true))
+                ghostModel.transform.localScale = Vector3.one * 5f;
+                foreach (ProjectileGhostController ghostController in ghostModel.GetComponentsInChildren<ProjectileGhostController>(true))
                 {
                     // Stripped so the ghost is positioned only by its parent, the beetle model.
                     Object.DestroyImmediate(ghostController);
                 }
-                foreach (NetworkIdentity networkIdentity in duplicateModel.GetComponentsInChildren<NetworkIdentity>(true))
+                foreach (NetworkIdentity networkIdentity in ghostModel.GetComponentsInChildren<NetworkIdentity>(true))
                 {
                     // Stripped because a child object under the networked body must not carry its
                     // own NetworkIdentity.
                     Object.DestroyImmediate(networkIdentity);
                 }
                 // Register the ghost's renderers with the beetle's CharacterModel.
-                Asset.ConvertAllRenderersToHopooShader(duplicateModel);
+                Asset.ConvertAllRenderersToHopooShader(ghostModel);
                 if (beetleCharModel)
                 {
-                    Renderer[] gagRenderers = duplicateModel.GetComponentsInChildren<Renderer>(true);
-                    CharacterModel.RendererInfo[] rendererInfos = new CharacterModel.RendererInfo[gagRenderers.Length];
-                    for (int i = 0; i < gagRenderers.Length; i++)
+                    Renderer[] ghostRenderers = ghostModel.GetComponentsInChildren<Renderer>(true);
+                    CharacterModel.RendererInfo[] rendererInfos = new CharacterModel.RendererInfo[ghostRenderers.Length];
+                    for (int i = 0; i < ghostRenderers.Length; i++)
                     {
                         rendererInfos[i] = new CharacterModel.RendererInfo
                         {
-                            renderer = gagRenderers[i],
-                            defaultMaterial = gagRenderers[i].sharedMaterial,
+                            renderer = ghostRenderers[i],
+                            defaultMaterial = ghostRenderers[i].sharedMaterial,
                             defaultShadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.On,
                             ignoreOverlays = false,
                         };

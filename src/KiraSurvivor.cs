@@ -128,10 +128,10 @@ namespace JJBAMod.Survivors.Kira
         /// Loads the named asset, falling back to a second name when the first is missing from the
         /// bundle; it returns null if neither exists.
         /// </summary>
-        private Texture Icon<Texture>(string name, string fallback) where Texture : Object
+        private T Icon<T>(string name, string fallback) where T : Object
         {
-            Texture icon = assetBundle.LoadAsset<Texture>(name);
-            return icon ? icon : assetBundle.LoadAsset<Texture>(fallback);
+            T icon = assetBundle.LoadAsset<T>(name);
+            return icon ? icon : assetBundle.LoadAsset<T>(fallback);
         }
         /// <summary>
         /// False while the bundle is not yet loaded, which makes every model name fall back to
@@ -260,7 +260,7 @@ namespace JJBAMod.Survivors.Kira
             AddPassiveSkill();
             AddPrimarySkills();
             AddSecondarySkills();
-            AddUtiitySkills();
+            AddUtilitySkills();
             AddSpecialSkills();
         }
 
@@ -338,7 +338,7 @@ namespace JJBAMod.Survivors.Kira
             Skills.AddSecondarySkills(bodyPrefab, bomb);
         }
 
-        private void AddUtiitySkills()
+        private void AddUtilitySkills()
         {
             Skills.CreateGenericSkillWithSkillFamily(bodyPrefab, SkillSlot.Utility, usesUniqueEntityStateMachine: false);
 
@@ -381,7 +381,7 @@ namespace JJBAMod.Survivors.Kira
         {
             Skills.CreateGenericSkillWithSkillFamily(bodyPrefab, SkillSlot.Special, usesUniqueEntityStateMachine: false);
             // Sheer Heart Attack: costs 30 stand gauge.
-            StandSkillDef dodge = Skills.CreateSkillDef<StandSkillDef>(new SkillDefInfo()
+            StandSkillDef sheerHeartAttack = Skills.CreateSkillDef<StandSkillDef>(new SkillDefInfo()
             {
                 skillName = "KiraSheerHeartAttack",
                 skillNameToken = KIRA_PREFIX + "SPECIAL_SHEERHEARTATTACK_NAME",
@@ -399,10 +399,10 @@ namespace JJBAMod.Survivors.Kira
                 isCombatSkill = true,
                 mustKeyPress = false,
             });
-            dodge.standCost = 30f;
+            sheerHeartAttack.standCost = 30f;
 
             // Bites the Dust: saves a point in time and rolls back to it.
-            BitesTheDustSkillDef biteRewind = Skills.CreateSkillDef<BitesTheDustSkillDef>(new SkillDefInfo()
+            BitesTheDustSkillDef bitesTheDust = Skills.CreateSkillDef<BitesTheDustSkillDef>(new SkillDefInfo()
             {
                 skillName = "KiraBitesTheDust",
                 skillNameToken = KIRA_PREFIX + "SPECIAL_BITESTHEDUST_NAME",
@@ -429,7 +429,7 @@ namespace JJBAMod.Survivors.Kira
 
             // Only Sheer Heart Attack fills the special slot; Bites the Dust and Stray Cat go to
             // the extra slots.
-            Skills.AddSpecialSkills(bodyPrefab, dodge);
+            Skills.AddSpecialSkills(bodyPrefab, sheerHeartAttack);
             // Stray Cat: summons the cat, costs 25 stand gauge.
             StandSkillDef strayCat = Skills.CreateSkillDef<StandSkillDef>(new SkillDefInfo()
             {
@@ -457,7 +457,7 @@ namespace JJBAMod.Survivors.Kira
 
             // Bites the Dust gets its own family in the extra slot.
             GenericSkill rewindFamily = Skills.CreateGenericSkillWithSkillFamily(bodyPrefab, "BitesTheDust", "Ultimate", usesUniqueEntityStateMachine: false);
-            Skills.AddSkillToFamily(rewindFamily.skillFamily, biteRewind);
+            Skills.AddSkillToFamily(rewindFamily.skillFamily, bitesTheDust);
             // Sets the rewind family on the extra slot component after the skill has been added to
             // it.
             ExtraSkills.Slots(bodyPrefab).skill = rewindFamily;

@@ -16,7 +16,7 @@ namespace JJBAMod.Survivors.Kira
 			// This needs CharacterBase<KiraSurvivor>.instance to exist and its asset bundle to be
 			// loaded first; called any earlier, the instance access fails. The sprite name has to
 			// match an asset inside that bundle.
-			masterySkinUnlockableDef = Content.CreateAndAddUnlockbleDef("TELTELIX_KIRA_masteryUnlockable", Tokens.GetAchievementNameToken("TELTELIX_KIRA_masteryAchievement"), CharacterBase<KiraSurvivor>.instance.assetBundle.LoadAsset<Sprite>("texMasteryAchievement"));
+			masterySkinUnlockableDef = Content.CreateAndAddUnlockableDef("TELTELIX_KIRA_masteryUnlockable", Tokens.GetAchievementNameToken("TELTELIX_KIRA_masteryAchievement"), CharacterBase<KiraSurvivor>.instance.assetBundle.LoadAsset<Sprite>("texMasteryAchievement"));
 		}
 	}
 }

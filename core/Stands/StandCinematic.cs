@@ -41,13 +41,13 @@ namespace JJBAMod.Modules.Stands
         private Texture swirlTexture;
 
         private const float EaseTime = 0.25f;
-        private const float RollBackTime = 0.5f;
+        private const float RollBackSeconds = 0.5f;
         private const float TopFraction = 0.12f;
         private const float BottomFraction = 0.12f;
         private const float TitleSeconds = 0.3f;
         private const float FlashOutSeconds = 0.8f;
         private const float SwirlPinchSeconds = 0.8f;
-        private const float TileV = 3f;
+        private const float SwirlTiling = 3f;
 
         private CameraRigController rig;
         private Shot[] shots;
@@ -170,7 +170,7 @@ namespace JJBAMod.Modules.Stands
         {
             age += Time.deltaTime;
             // Letterbox envelope: eases in at the start, closes again on rollback.
-            float env = rollBackTime < 0f ? Mathf.Clamp01(age / EaseTime) : 1f - Mathf.Clamp01((age - rollBackTime) / RollBackTime);
+            float env = rollBackTime < 0f ? Mathf.Clamp01(age / EaseTime) : 1f - Mathf.Clamp01((age - rollBackTime) / RollBackSeconds);
 
             if (topBar)
             {
@@ -285,7 +285,7 @@ namespace JJBAMod.Modules.Stands
                 swirl.texture = swirlTexture;
                 // A uvRect wider than one tiles the texture three times across each axis, provided
                 // the texture is set to repeat.
-                swirl.uvRect = new Rect(0f, 0f, TileV, TileV);
+                swirl.uvRect = new Rect(0f, 0f, SwirlTiling, SwirlTiling);
                 swirl.color = Color.clear;
                 swirl.raycastTarget = false;
             }

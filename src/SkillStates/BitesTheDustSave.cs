@@ -25,10 +25,10 @@ namespace JJBAMod.Survivors.Kira.SkillStates
             // Duration is not divided by attack speed, so this state always lasts 0.6 seconds.
             duration = baseDuration;
 
-            var tracker = this.GetComponent<KiraBitesTheDust>();
-            if (tracker)
+            var bitesTheDust = this.GetComponent<KiraBitesTheDust>();
+            if (bitesTheDust)
             {
-                tracker.Save();
+                bitesTheDust.Save();
             }
 
             this.PlayAnimation("Gesture, Override", "BitesTheDustSave", "ShootGun.playbackRate", duration, 0);

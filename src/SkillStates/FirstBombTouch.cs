@@ -30,8 +30,8 @@ namespace JJBAMod.Survivors.Kira.SkillStates
             if (this.isAuthority)
             {
                 this.touchDirection = this.GetAimRay().direction;
-                var mark = StandTracker.Of(this.gameObject);
-                this.lockedTarget = HurtBoxReference.FromHurtBox(mark ? mark.GetTrackingTarget() : null);
+                var tracker = StandTracker.Of(this.gameObject);
+                this.lockedTarget = HurtBoxReference.FromHurtBox(tracker ? tracker.GetTrackingTarget() : null);
             }
 
             this.hitboxGroupName = "SwordGroup";
