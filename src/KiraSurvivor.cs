@@ -451,7 +451,7 @@ namespace JJBAMod.Survivors.Kira
                 isCombatSkill = true,
                 cancelSprintingOnActivation = true,
             });
-            strayCat.standCost = 25f;
+            strayCat.standCost = StrayCat.standCost;
 
             ExtraSkills.AddStandSpecial(bodyPrefab, strayCat);
 

@@ -14,8 +14,8 @@ namespace JJBAMod.Survivors.Kira.SkillStates
 
         private static readonly Segment[] segments = new Segment[]
         {
-            new Segment { userState = "BitesTheDustCut", standState = "BitesTheDustStart", cameraSegment = "cut", frames = 161f, sound = "Play_JJBA_BitesTheDustCutIn" },
-            new Segment { userState = "BitesTheDustPose", cameraSegment = "pose", frames = 84f, sound = "Play_JJBA_BitesTheDustPose", clipStartFrame = 291f, clipTotalFrames = 411f, cameraFirstFrame = 96f },
+            new Segment { userState = "BitesTheDustCut", standState = "BitesTheDustStart", cameraSegment = "cut", frames = 161f, sound = KiraSounds.bitesTheDustCutIn },
+            new Segment { userState = "BitesTheDustPose", cameraSegment = "pose", frames = 84f, sound = KiraSounds.bitesTheDustPose, clipStartFrame = poseFirstFrame, clipTotalFrames = poseClipFrames, cameraFirstFrame = 96f },
         };
 
         protected override Segment[] Segments => segments;
@@ -70,7 +70,7 @@ namespace JJBAMod.Survivors.Kira.SkillStates
                 bitesTheDust.ServerDetonate(rolledPositionEnd, damage, RollCrit());
             }
 
-            Util.PlaySound("Play_JJBA_BitesTheDustRollBack", gameObject);
+            Util.PlaySound(KiraSounds.bitesTheDustRollBack, gameObject);
             if (Cinematic) Cinematic.Flash(Color.white);
         }
 

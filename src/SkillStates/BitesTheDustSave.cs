@@ -32,7 +32,7 @@ namespace JJBAMod.Survivors.Kira.SkillStates
             }
 
             this.PlayAnimation("Gesture, Override", "BitesTheDustSave", "ShootGun.playbackRate", duration, 0);
-            Util.PlaySound("Play_Kira_StandOff", this.gameObject);
+            Util.PlaySound(KiraSounds.bitesTheDustSave, this.gameObject);
 
             var standUser = this.GetComponent<StandUser>();
             if (standUser)

@@ -21,7 +21,7 @@ namespace JJBAMod.Survivors.Kira.SkillStates
         public static float initialSpeedCoefficient = 6f;
         public static float finalSpeedCoefficient = 2.5f;
 
-        public static string dodgeSoundString = "Play_Kira_BombDash";
+        public static string dodgeSoundString = KiraSounds.bombDashLaunch;
 
         public static float dodgeFOV = DodgeState.dodgeFOV;
 
@@ -57,7 +57,7 @@ namespace JJBAMod.Survivors.Kira.SkillStates
 
             PlayAnimation("FullBody, Override", "Roll", "Roll.playbackRate", duration, 0f);
             Util.PlaySound(dodgeSoundString, this.gameObject);
-            Util.PlaySound("Play_commando_M2_grenade_explo", this.gameObject);
+            Util.PlaySound(KiraSounds.bombDashExplosion, this.gameObject);
 
             var standUser = this.GetComponent<StandUser>();
             if (standUser)

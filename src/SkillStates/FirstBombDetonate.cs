@@ -26,7 +26,7 @@ namespace JJBAMod.Survivors.Kira.SkillStates
             // Scales with attack speed; at attack speed 2 the state lasts 0.175 seconds.
             this.duration = baseDuration / this.attackSpeedStat;
             this.PlayAnimation("Gesture, Override", "Detonate", "ShootGun.playbackRate", this.duration, 0f);
-            Util.PlaySound("Play_JJBA_DetonateClick", this.gameObject);
+            Util.PlaySound(KiraSounds.detonateClick, this.gameObject);
             Util.PlaySound(KiraSounds.DetonateLine(), this.gameObject);
 
             var standUser = this.GetComponent<StandUser>();

@@ -48,7 +48,7 @@ namespace JJBAMod.Survivors.Kira.SkillStates
             this.aimUser = false;
             this.attackRecoil = 0.3f;
             this.hitHopVelocity = 0f;
-            this.swingSoundString = "Play_JJBA_TouchSwing";
+            this.swingSoundString = KiraSounds.touchSwing;
             this.muzzleString = "SwingRight";
             this.playbackRateParam = "Slash.playbackRate";
             this.swingEffectPrefab = KiraAssets.punchSwingEffect;

@@ -27,8 +27,8 @@ namespace JJBAMod.Survivors.Kira.SkillStates
         {
             base.OnEnter();
             this.duration = BaseDuration / this.attackSpeedStat;
-            Util.PlaySound("Play_Kira_SheerHeartAttack", this.gameObject);
-            Util.PlaySound("Play_JJBA_SheerHeartAttack", this.gameObject);
+            Util.PlaySound(KiraSounds.sheerHeartAttackLine, this.gameObject);
+            Util.PlaySound(KiraSounds.sheerHeartAttackLaunch, this.gameObject);
 
             this.standUser = this.GetComponent<StandUser>();
             if (this.isAuthority)
