@@ -215,13 +215,12 @@ namespace JJBAMod.Survivors.Kira
 
         private void AddStand()
         {
-            GameObject standModel = KiraAssets.killerQueenModel;
             Stands.AddStandUser(bodyPrefab, bodyName, new StandDefinition
             {
                 // Killer Queen
                 standNameToken = KIRA_PREFIX + "STAND_NAME",
                 color = new Color(0.86f, 0.45f, 0.72f),
-                standModelPrefab = standModel,
+                standModelPrefab = KiraAssets.killerQueenModel,
                 modelScale = 1.29f,
                 actionModelScale = 1.5f,
                 standOffset = new Vector3(0.7f, 0f, -1f),   // hovers to Kira's right and slightly behind
